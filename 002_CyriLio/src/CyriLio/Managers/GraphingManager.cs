@@ -10,10 +10,8 @@ using Bramenex.Api.Client.Responses.Sessions;
 using ElteFen.Core.Models.SessionDataSet;
 using ElteFen.Core.Models;
 using Bramenex.Api.Client.Requests;
-using Bramenex.Api.Client.Requests.Extensions;
 using ElteFen.Core.Models.SessionTrialItems;
 using Bramenex.Api.Client.Enums;
-using ElteFen.Core.Interfaces.Presenters;
 using Bramenex.Api.Client.Proxies;
 using Bramenex.Api.Client.Responses;
 

@@ -1,5 +1,3 @@
-using CyriLio.Localization.Enum;
-using CyriLio.Models.Sessions;
 using CyriLio.Resources;
 using CyriLio.ViewModels;
 using CyriLio.Views;

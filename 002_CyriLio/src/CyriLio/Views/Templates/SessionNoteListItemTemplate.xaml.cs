@@ -1,4 +1,3 @@
-using Syncfusion.XForms.Expander;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

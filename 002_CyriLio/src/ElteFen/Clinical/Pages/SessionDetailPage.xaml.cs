@@ -1,14 +1,13 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ElteFen.Clinical.Behaviors;
-using ElteFen.Clinical.Enum;
-using ElteFen.Clinical.Resources;
-using ElteFen.Clinical.ViewModels;
+using CyriLio.Behaviors;
+using CyriLio.Enums;
+using CyriLio.Resources;
+using CyriLio.ViewModels;
 
-namespace ElteFen.Clinical.Pages
+namespace CyriLio.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SessionDetailPage : ContentPage
     {
         private SessionDetailPage sessionDetailPage;

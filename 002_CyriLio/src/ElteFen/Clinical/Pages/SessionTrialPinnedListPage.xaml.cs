@@ -1,11 +1,11 @@
-using ElteFen.Clinical.Interfaces;
-using ElteFen.Clinical.ViewModels;
-using ElteFen.Clinical.ViewModels.Items.Trials;
+using CyriLio.Interfaces;
+using CyriLio.ViewModels;
+using CyriLio.ViewModels.Items.Trials;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace ElteFen.Clinical.Pages
+namespace CyriLio.Pages
 {
    [XamlCompilation(XamlCompilationOptions.Compile)]
    public partial class SessionTrialPinnedListPage : ContentPage

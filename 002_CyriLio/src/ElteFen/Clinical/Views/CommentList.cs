@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ElteFen.Clinical.Interfaces;
+using CyriLio.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace ElteFen.Clinical.Views
+namespace CyriLio.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CommentList : Grid

@@ -278,7 +278,7 @@ namespace CyriLio.ViewModels.Items.Trials
             SessionType = bundleItem.SessionType;
             LearnType = bundleItem.Type;
             SortOrder = bundleItem.SortOrder;
-            CellWidth = Device.info.ScaledScreenSize.Width; ;
+            CellWidth = Device.Info.ScaledScreenSize.Width; ;
             IsBehavior = bundleItem.IsBehavior;
         }
         

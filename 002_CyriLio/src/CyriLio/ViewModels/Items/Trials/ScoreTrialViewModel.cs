@@ -5,7 +5,6 @@ using System.Windows.Input;
 using CyriLio.Controls;
 using CyriLio.Helpers;
 using CyriLio.Models.Trials;
-using ElteFen.Core.Managers;
 using ElteFen.Core.Models.SessionDataSet;
 using Xamarin.Forms;
 

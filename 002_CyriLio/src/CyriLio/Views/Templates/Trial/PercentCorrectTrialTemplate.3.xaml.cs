@@ -5,10 +5,13 @@ namespace CyriLio.Views.Templates.Trial
 {
 	public partial class PercentCorrectTrialTemplate : DataTemplate
 	{
-		private sealed partial class RootTemplateLoader
+		private sealed partial class adt
 		{
-			internal sealed partial class TrialAnswerTemplateLoader
+			internal sealed partial class adu
 			{
+				internal object[] parentValues;
+				internal PercentCorrectTrialTemplate root;
+
 				/// <summary>
 				/// Builds one trial row as a three-row grid: answer buttons with the "number / max"
 				/// caption, the scrolling prompt choices, then a divider. Each call returns a new
@@ -90,7 +93,7 @@ namespace CyriLio.Views.Templates.Trial
 					promptStack.SetBinding(BindableLayout.ItemsSourceProperty, "PromptChoices");
 					promptStack.HorizontalOptions = LayoutOptions.Center;
 					promptStack.Orientation = StackOrientation.Horizontal;
-					var promptLoader = new PromptChoiceTemplateLoader();
+					var promptLoader = new adv();
 					var promptTemplate = new DataTemplate(promptLoader.LoadDataTemplate);
 					// The child loader receives its own template and enclosing views ahead of this
 					// loader's parentValues, which keeps the chain ordered from nearest to

@@ -6,9 +6,12 @@ using CyriLio.Models.Trials;
 
 namespace CyriLio.Views.Templates.Trial {
 	public partial class PercentCorrectTrialTemplate : DataTemplate {
-		public PercentCorrectTrialTemplate() {
-			// Each call builds a new card, so every item gets its own view and triggers.
-			LoadTemplate = () => {
+		private sealed partial class adt { internal sealed partial class adu { internal sealed partial class adv {
+			internal object[] parentValues;
+			internal PercentCorrectTrialTemplate root;
+
+			// Each call builds a new prompt chip, so every prompt gets its own view and triggers.
+			internal object LoadDataTemplate() {
 				// Hidden by default; only the two triggers below reveal it.
 				var result = new Frame {
 					BackgroundColor = (Color)App.Current.Resources["CrExtraLightBlue"],
@@ -58,7 +61,7 @@ namespace CyriLio.Views.Templates.Trial {
 				stack.Children.Add(icon);
 				result.Content = stack;
 				return result;
-			};
-		}
+			}
+		} } }
 	}
 }

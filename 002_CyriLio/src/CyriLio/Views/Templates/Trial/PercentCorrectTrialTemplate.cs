@@ -1,15 +1,24 @@
-using CyriLio.Components;
 using CyriLio.Resources;
 using Xamarin.Forms;
-using Xamarin.Forms.Clinical.GestureControls;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace CyriLio.Views.Templates.Trial {
-    [XamlFilePath("Views/Templates/Trial/PercentCorrectTrialTemplate.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PercentCorrectTrialTemplate : DataTemplate {
+        public PercentCorrectTrialTemplate() {
+            InitializeComponent();
+        }
+
+        private void InitializeComponent() {
+            adt loader = new adt { parentValues = new object[] { this }, root = this };
+            ((IDataTemplate)this).LoadTemplate = loader.LoadDataTemplate;
+        }
+
         private sealed partial class adt {
+            internal object[] parentValues;
+            internal PercentCorrectTrialTemplate root;
+
             /// <summary>
             /// Builds one card per trial; every call creates a fresh view tree and name scope, so
             /// cards never share controls or registered names.
@@ -259,10 +268,8 @@ namespace CyriLio.Views.Templates.Trial {
             private object FindResource(string key) {
                 foreach (object parent in parentValues) {
                     ResourceDictionary resources = null;
-                    // Resources is read only when IsResourcesCreated is true, so an element that
-                    // never had a dictionary is skipped.
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated) {
-                        resources = provider.Resources;
+                    if (parent is VisualElement element) {
+                        resources = element.Resources;
                     } else if (parent is ResourceDictionary dictionary) {
                         resources = dictionary;
                     }

@@ -5,14 +5,14 @@ namespace CyriLio.Views.Templates.Trial {
     using Xamarin.Forms.Xaml;
     
     
-    [XamlFilePathAttribute("Views/Templates/Trial/PercentCorrectTrialTemplate.xaml")]
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class PercentCorrectTrialTemplate : Xamarin.Forms.DataTemplate {
         
         private sealed partial class adt {
             
             internal sealed partial class adw {
-                
+                internal object[] parentValues;
+                internal PercentCorrectTrialTemplate root;
+
                 internal object LoadDataTemplate() {
                     var grid = new Grid();
                     NameScope.SetNameScope(grid, new NameScope());

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace ElteFen.Clinical.Views.Templates
+namespace CyriLio.Views.Templates
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GraphAllTargetItemTemplate : DataTemplate

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace ElteFen.Clinical.Views.Templates.SessionNote
+namespace CyriLio.Views.Templates.SessionNote
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SessionNoteTappableSection : DataTemplate

@@ -3,7 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace ElteFen.Clinical.Views.Templates.Trial
+namespace CyriLio.Views.Templates.Trial
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DurationTrialTemplate : DataTemplate
