@@ -10,6 +10,7 @@ using Bramenex.Api.Client;
 using Bramenex.Api.Client.Enums;
 
 using ElteFen.Core.Interfaces;
+using ElteFen.Core.Models;
 using ElteFen.Core.Models.SessionDataSet;
 using ElteFen.Core.Models.SessionTrialItems;
 using CyriLio.Interfaces;
@@ -32,7 +33,7 @@ namespace CyriLio.Managers
             BaseTrialViewModel vm,
             BundleItemModel bundleItem,
             SessionBundleLoadItems_DatumModel datum,
-            TrialTimerModel timer,
+            SessionTimerModel timer,
             IEnumerable<TrialTimerModel> trialTimers)
         {
             // Everything below sits inside the try so that a missing user, a failed query or a bad
@@ -57,7 +58,7 @@ namespace CyriLio.Managers
                 // seconds, so entries of 30, 45 and 15 give a span of 90 seconds.
                 if (trialTimers?.Any() == true)
                 {
-                    totalDuration = TimeSpan.FromSeconds(trialTimers.Sum(t => t.Duration));
+                    totalDuration = TimeSpan.FromSeconds(trialTimers.Sum(t => t.Duration.TotalSeconds));
                 }
 
                 switch (vm.LearnType)
@@ -208,7 +209,7 @@ namespace CyriLio.Managers
 
                                 // Edits made to a restored answer are passed back through
                                 // UpdateTrialResult.
-                                newAnswer.AnswerSelected += UpdateTrialResult;
+                                newAnswer.AnswerSelected += answer => UpdateTrialResult(vm, answer);
 
                                 percentVm.PercentCompleteAnswers.Add(newAnswer);
                             }
@@ -257,7 +258,7 @@ namespace CyriLio.Managers
                                 TrialTitle = taskVm.TrialTasks[i-1].Title,
                             };
 
-                            newAnswer.PromptSelectionChanged += UpdateTrialPromptSelections;
+                            newAnswer.PromptSelectionChanged += prompt => UpdateTrialPromptSelections(vm, prompt);
 
                             // Prompts and focus are looked up by TrialIndex, but the title above
                             // is taken by list position. The two agree only when the tasks are
@@ -338,7 +339,7 @@ namespace CyriLio.Managers
                                     MaxText = maxTrials,
                                 };
 
-                                newAnswer.PromptSelectionChanged += UpdateIndependentTrialResult;
+                                newAnswer.PromptSelectionChanged += prompt => UpdateIndependentTrialResult(vm, prompt);
 
                                 percentTaskInd.ForEach(p => newAnswer.PromptChoices.Add(p));
 
@@ -381,7 +382,7 @@ namespace CyriLio.Managers
                             trial.CanBeModified = vm.SessionTimerExists && vm.SessionTimerIsActive;
                             var existingData = allTrials?.FirstOrDefault(t => t.TrialNumber == trial.TrialNumber);
 
-                            trial.AnswerSelected += UpdateTrialResult;
+                            trial.AnswerSelected += answer => UpdateTrialResult(vm, answer);
 
                             if (existingData != null)
                             {

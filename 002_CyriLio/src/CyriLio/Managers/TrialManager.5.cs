@@ -19,7 +19,7 @@ namespace CyriLio.Managers
         /// no formatter for the type, or, for Score, Frequency and Rating Scale, when no trial is
         /// stored.
         /// </summary>
-        public async Task<string> GetTrialDisplayValueAsync(LearnItemType trialType, string sessionId, BundleItemModel bundle)
+        public async Task<string> GetTrialDisplayValueAsync(LearnItemType trialType, int sessionId, BundleItemModel bundle)
         {
             switch (bundle.Type)
             {

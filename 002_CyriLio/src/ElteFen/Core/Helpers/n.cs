@@ -1,0 +1,9 @@
+namespace ElteFen.Core.Helpers;
+
+/// <summary>A (key or count, value) data point.</summary>
+public class n<TKey, TValue>
+{
+    public TKey KeyCount { get; set; }
+
+    public TValue Value { get; set; }
+}
