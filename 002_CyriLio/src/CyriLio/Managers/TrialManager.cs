@@ -6,12 +6,23 @@ using CyriLio.Interfaces;
 using CyriLio.Models.Trials;
 using CyriLio.Services;
 using CyriLio.ViewModels.Items.Trials;
+using ElteFen.Core.Interfaces;
 using ElteFen.Core.Models.SessionDataSet;
+using ElteFen.Core.Models.SessionTrialItems;
 
 namespace CyriLio.Managers
 {
     public partial class TrialManager : ITrialManager
     {
+        private readonly IDatabaseProxy _databaseProxy;
+        private readonly IUserManager _userManager;
+
+        public TrialManager(IDatabaseProxy databaseProxy, IUserManager userManager)
+        {
+            _databaseProxy = databaseProxy;
+            _userManager = userManager;
+        }
+
         #region Methods
         
         /// <summary>
@@ -261,6 +272,133 @@ namespace CyriLio.Managers
             await RestoreTrialResponses(vm, bundleItem, datum, mostRecentTimer, trialTimers);
         }
         
+        #endregion
+
+        #region Lookups and updates
+
+        /// <summary>
+        /// The item's prompt levels in stored order. With includeDefaultPrompts the shared IND item
+        /// leads and NR and ERR close the list.
+        /// </summary>
+        public async Task<IEnumerable<TrialPrompt>> GetTrialPromptChoices(int sessionId, int itemId, bool includeDefaultPrompts = false)
+        {
+            var data = await _databaseProxy.WhereAsync<SessionBundleLoadItems_DataAdditionalModel>(i => i.SessionId == sessionId && i.ItemId == itemId);
+            var sortOrder = 0;
+            var prompts = data.Select(d => new TrialPrompt { Id = d.Id, Title = d.Name, SortOrder = ++sortOrder }).ToList();
+
+            if (includeDefaultPrompts)
+            {
+                prompts.Insert(0, TrialPrompt.IndPromptingItem);
+                AddNrErrIfNotExist(prompts);
+            }
+
+            return prompts;
+        }
+
+        public async Task<IEnumerable<string>> GetTaskAnalysisTrialNames(int sessionId, int itemId) =>
+            (await _databaseProxy.WhereAsync<SessionBundleLoadItems_TaskModel>(i => i.SessionId == sessionId && i.ItemId == itemId))
+                .OrderBy(i => i.SortOrder).Select(i => i.Name).ToList();
+
+        public async Task<bool> GetPromptsAsNegative(int sessionId, int itemId) =>
+            (await GetSessionDatum(sessionId, itemId))?.PromptsMinus ?? false;
+
+        /// <summary>
+        /// Starting the card's timer opens a new interval; stopping it closes the open ones.
+        /// </summary>
+        public async Task UpdateTrialTimer(BaseTimeTrialViewModel vm)
+        {
+            var userId = _userManager.CurrentUser.Id;
+            var now = DateTime.UtcNow;
+
+            if (vm.TimerIsActive)
+            {
+                await _databaseProxy.SaveAsync(new TrialTimerModel { SessionId = vm.SessionId, BundleItemId = vm.BundleItemId, UserId = userId, Start = now, TimeStamp = now });
+                return;
+            }
+
+            foreach (var timer in await GetTrialTimers(vm.SessionId, vm.BundleItemId))
+            {
+                if (!timer.IsActive) continue;
+                timer.End = now;
+                timer.TimeStamp = now;
+                await _databaseProxy.SaveAsync(timer);
+            }
+        }
+
+        public async Task DeleteTrialTimers(int sessionId, int bundleItemId)
+        {
+            var userId = _userManager.CurrentUser.Id;
+            await _databaseProxy.DeleteWhereAsync<TrialTimerModel>(i => i.SessionId == sessionId && i.BundleItemId == bundleItemId && i.UserId == userId);
+        }
+
+        /// <summary>
+        /// Keeps the item's summary, as the trial list shows it, on its graph info before the
+        /// graphed trials are removed.
+        /// </summary>
+        public async Task SaveSessionSummary(int sessionId, int itemId)
+        {
+            var bundle = await GetTrial(itemId, sessionId);
+            var info = await _databaseProxy.FirstOrDefaultAsync<SessionBundleLoadItemDetailsGetResponseModel>(i => i.SessionId == sessionId && i.ItemId == itemId);
+            if (bundle == null || info == null) return;
+
+            info.LastDraft = await GetTrialDisplayValueAsync(bundle.Type, sessionId, bundle);
+            info.LastGraphedOn = DateTime.UtcNow;
+            await _databaseProxy.SaveAsync(info);
+        }
+
+        private async Task<BundleItemModel> GetTrial(int itemId, int sessionId) =>
+            await _databaseProxy.FirstOrDefaultAsync<BundleItemModel>(i => i.Id == itemId && i.SessionId == sessionId);
+
+        private async Task<IEnumerable<BundleItemModel>> GetTrialsBySessionId(int sessionId) =>
+            await _databaseProxy.WhereAsync<BundleItemModel>(i => i.SessionId == sessionId);
+
+        private async Task<SessionBundleLoadItems_DatumModel> GetSessionDatum(int sessionId, int itemId) =>
+            await _databaseProxy.FirstOrDefaultAsync<SessionBundleLoadItems_DatumModel>(i => i.SessionId == sessionId && i.ItemId == itemId);
+
+        private async Task<IEnumerable<SessionBundleLoadItems_DatumModel>> GetSessionDataBySessionId(int sessionId) =>
+            await _databaseProxy.WhereAsync<SessionBundleLoadItems_DatumModel>(i => i.SessionId == sessionId);
+
+        private async Task<IEnumerable<TrialTimerModel>> GetTrialTimers(int sessionId, int bundleItemId) =>
+            (await GetTrialTimers(sessionId)).Where(i => i.BundleItemId == bundleItemId).ToList();
+
+        /// <summary>
+        /// The item's timed intervals added up, the running one up to now.
+        /// </summary>
+        private async Task<TimeSpan> GetTrialDuration(int sessionId, int itemId) =>
+            TimeSpan.FromSeconds((await GetTrialTimers(sessionId, itemId)).Sum(i => i.Duration.TotalSeconds));
+
+        private static IEnumerable<int> GetTaskCriteriaIds(IEnumerable<SessionBundleLoadItems_CriterionModel> criteria, SessionBundleLoadItems_TaskModel task) =>
+            criteria.Where(i => i.Task == task.Id).Select(i => i.Id).ToList();
+
+        private static List<TrialPrompt> GetAllPromptsFromCriteriaAdditional(List<SessionBundleLoadItems_CriteriaAdditionalModel> criteriaAdditional, int trialNumber) =>
+            (criteriaAdditional ?? new List<SessionBundleLoadItems_CriteriaAdditionalModel>())
+                .Select(i => new TrialPrompt { Id = i.AdditionalId, Title = i.Name, SortOrder = i.AdditionalId, TrialNumber = trialNumber })
+                .ToList();
+
+        private static List<TrialPrompt> GetFirstPromptsFromCriteriaAdditional(List<SessionBundleLoadItems_CriteriaAdditionalModel> criteriaAdditional, int trialNumber) =>
+            GetAllPromptsFromCriteriaAdditional(criteriaAdditional, trialNumber).OrderBy(i => i.SortOrder).Take(1).ToList();
+
+        // A restored answer that changes goes through its card's own command, as a new answer does.
+        private void UpdateTrialResult(BaseTrialViewModel vm, object answer)
+        {
+            switch (vm)
+            {
+                case PercentCorrectTrialViewModel percentVm:
+                    percentVm.ResponseSelectedCommand.Execute(answer);
+                    break;
+                case TimeSamplingTrialViewModel samplingVm when answer is TimeSampleTrialAnswer interval:
+                    samplingVm.CurrentTrialNumber = interval.TrialNumber;
+                    _ = SaveTrialResponse(samplingVm);
+                    break;
+            }
+        }
+
+        private void UpdateTrialPromptSelections(BaseTrialViewModel vm, TrialPrompt prompt) =>
+            ((TaskAnalysisTrialViewModel)vm).ResponseSelectedCommand.Execute(prompt);
+
+        private void UpdateIndependentTrialResult(BaseTrialViewModel vm, TrialPrompt prompt) =>
+            ((PercentIndependentTrialViewModel)vm).ResponseSelectedCommand.Execute(prompt);
+
         #endregion
     }
 }

@@ -1,0 +1,38 @@
+using Bramenex.Api.Client.Models;
+using Bramenex.Api.Client.Proxies;
+using CyriLio.Interfaces;
+using ElteFen.Core.Models.SessionNote;
+
+namespace CyriLio.Managers
+{
+    /// <summary>
+    /// Reads an appointment's billing lines and its session-note templates and responses from the
+    /// backend.
+    /// </summary>
+    public class AppointmentManager : IAppointmentManager
+    {
+        private readonly AppointmentProxy _appointmentProxy;
+
+        public AppointmentManager(AppointmentProxy appointmentProxy)
+        {
+            _appointmentProxy = appointmentProxy;
+        }
+
+        public Task<IEnumerable<AppointmentBillingLine>> GetAppointmentBillingDetailsAsync(int eventId) =>
+            _appointmentProxy.GetAppointmentBillingAsync(eventId);
+
+        public async Task<IEnumerable<SessionNoteTemplate>> GetSessionNoteTemplatesForServiceCodeAsync(int billingCodeId) =>
+            (await _appointmentProxy.GetSessionNoteTemplatesAsync(billingCodeId)).Templates
+                .Select(t => new SessionNoteTemplate { TemplateId = t.TemplateId, Name = t.Name, Description = t.Description }).ToList();
+
+        public async Task<ICollection<ServiceCodeSessionNoteTemplates>> GetServiceCodeSessionNoteTemplatesForServiceCodeAsync(int billingCodeId) =>
+            (await _appointmentProxy.GetSessionNoteTemplatesAsync(billingCodeId)).ServiceCodeTemplates
+                .Select(t => new ServiceCodeSessionNoteTemplates { TemplateId = t.TemplateId, IsRequired = t.IsRequired }).ToList();
+
+        public async Task<SessionNoteResponse> GetSingleSessionNoteResponseAsync(int eventId, int segmentId, string templateId)
+        {
+            var response = await _appointmentProxy.GetSessionNoteResponseAsync(eventId, segmentId, templateId);
+            return response == null ? null : new SessionNoteResponse { SegmentId = response.SegmentId, TemplateId = response.TemplateId };
+        }
+    }
+}
