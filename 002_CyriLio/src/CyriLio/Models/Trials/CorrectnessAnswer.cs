@@ -54,21 +54,7 @@ public class TimeSampleTrialAnswer : CorrectnessAnswer<TimeSampleTrialAnswer>
     public ICommand ResponseFromTimeSamplingAnswerCommand => ResponseCommand;
 }
 
-public class PercentCorrectTrialPrompt : BaseItem
+/// <summary>A prompt of one percent correct trial, marked apart from the same prompt in other trials.</summary>
+public class PercentCorrectTrialPrompt : TrialPrompt
 {
-    public int Id { get; set; }
-    public string Title { get; set; }
-    public int SortOrder { get; set; }
-
-    private bool? _isPositive;
-    public bool? IsPositive
-    {
-        get => _isPositive;
-        set
-        {
-            if (_isPositive == value) return;
-            _isPositive = value;
-            OnPropertyChanged();
-        }
-    }
 }
