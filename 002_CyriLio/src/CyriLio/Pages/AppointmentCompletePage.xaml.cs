@@ -67,7 +67,7 @@ namespace CyriLio.Pages
             this.Title = Resource.AppointmentSummaryPageTitle;
 
             var editToolbarItem = new ToolbarItem();
-            editToolbarItem.SetBinding(MenuItem.CommandProperty, "EditButtonTappedCommand");
+            editToolbarItem.SetBinding(Xamarin.Forms.MenuItem.CommandProperty, "EditButtonTappedCommand");
             editToolbarItem.IconImageSource = new FontImageSource
             {
                 FontFamily = (string)this.FindStaticResource("FontAwesomeRegular"),
