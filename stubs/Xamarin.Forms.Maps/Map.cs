@@ -1,5 +1,7 @@
 // Stand-in for the Xamarin.Forms.Maps package (not served here): only what CyriLio calls, sets or binds.
-// A map view that holds its pins (made from ItemsSource through ItemTemplate) and the region it shows.
+// A map view that holds its pins (made from ItemsSource through ItemTemplate) and the region it shows; the
+// platform reports taps on a pin (Pin.SendMarkerClick) and on the map (Map.SendMapClicked).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -36,6 +38,22 @@ namespace Xamarin.Forms.Maps
         public double LongitudeDegrees { get; }
     }
 
+    public class PinClickedEventArgs : EventArgs
+    {
+        /// <summary>Set by a handler to keep the pin's info window closed.</summary>
+        public bool HideInfoWindow { get; set; }
+    }
+
+    public sealed class MapClickedEventArgs
+    {
+        public MapClickedEventArgs(Position position)
+        {
+            Position = position;
+        }
+
+        public Position Position { get; }
+    }
+
     public class Pin : Element
     {
         public static readonly BindableProperty PositionProperty =
@@ -63,6 +81,17 @@ namespace Xamarin.Forms.Maps
         {
             get => (string)GetValue(AddressProperty);
             set => SetValue(AddressProperty, value);
+        }
+
+        /// <summary>Raised when the user taps the pin's marker.</summary>
+        public event EventHandler<PinClickedEventArgs> MarkerClicked;
+
+        /// <summary>Called by the platform on a marker tap; true when a handler hid the info window.</summary>
+        public bool SendMarkerClick()
+        {
+            var args = new PinClickedEventArgs();
+            MarkerClicked?.Invoke(this, args);
+            return args.HideInfoWindow;
         }
     }
 
@@ -106,6 +135,12 @@ namespace Xamarin.Forms.Maps
         }
 
         public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
+
+        /// <summary>Raised when the user taps the map anywhere but on a pin.</summary>
+        public event EventHandler<MapClickedEventArgs> MapClicked;
+
+        /// <summary>Called by the platform on a map tap at the given position.</summary>
+        public void SendMapClicked(Position position) => MapClicked?.Invoke(this, new MapClickedEventArgs(position));
 
         /// <summary>The region last moved to (null before the first MoveToRegion).</summary>
         public MapSpan VisibleRegion { get; private set; }

@@ -1,5 +1,11 @@
+using Bramenex.Api.Client.Proxies;
+using CyriLio.Interfaces;
+using CyriLio.Managers;
 using CyriLio.ViewModels;
 using CyriLio.Views;
+using ElteFen.Core.Database;
+using ElteFen.Core.Interfaces;
+using FreshMvvm;
 using Xamarin.Forms;
 
 namespace CyriLio
@@ -8,10 +14,64 @@ namespace CyriLio
     {
         public static string ApiKey = "API_KEY";
         public static string BackendServiceEndpoint = "BACKEND_SERVICE_ENDPOINT";
+        public static string DatabasePath = "cyrilio.db";
     }
 
 	public partial class App : Application
     {
+        public App()
+        {
+            InitializeComponent();
+
+            Resources.Add("NavigationListItem", GetChevronListItemTemplate());
+            // Every page shows the offline banner above its content while its page model asks for it.
+            Resources.Add(new Style(typeof(ContentPage))
+            {
+                ApplyToDerivedTypes = true,
+                Setters = { new Setter { Property = TemplatedPage.ControlTemplateProperty, Value = GetOfflineBannerTemplate() } }
+            });
+
+            RegisterServices();
+
+            MainPage = new MainPage();
+        }
+
+        protected override async void OnStart()
+        {
+            try
+            {
+                await FreshIOC.Container.Resolve<IUserManager>().LoadCurrentUserAsync();
+                ViewModelBase.ReportSync(true);
+            }
+            catch (System.Net.Http.HttpRequestException)
+            {
+                ViewModelBase.ReportSync(false);
+            }
+        }
+
+        protected override void OnResume()
+        {
+            MessagingCenter.Send<Application>(this, "APP_ENTERING_FOREGROUND");
+        }
+
+        /// <summary>The database, the backend's proxies from the settings, and the managers over them.</summary>
+        private static void RegisterServices()
+        {
+            var container = FreshIOC.Container;
+            container.Register<IDatabaseProxy>(new DatabaseProxy(Config.DatabasePath));
+            container.Register(new SessionProxy(Config.BackendServiceEndpoint, Config.ApiKey));
+            container.Register(new AppointmentProxy(Config.BackendServiceEndpoint, Config.ApiKey));
+            container.Register(new UserProxy(Config.BackendServiceEndpoint, Config.ApiKey));
+            container.Register<IUserManager, UserManager>();
+            container.Register<ISessionManager, SessionManager>();
+            container.Register<ITrialTimerManager, TrialTimerManager>();
+            container.Register<ISessionTimerManager, SessionTimerManager>();
+            container.Register<ITrialManager, TrialManager>();
+            container.Register<IGraphingManager, GraphingManager>();
+            container.Register<IAppointmentManager, AppointmentManager>();
+            container.Register<IDialogHelper, DialogHelper>();
+        }
+
         #region Private Members
 
         private static ControlTemplate GetChevronListItemTemplate()

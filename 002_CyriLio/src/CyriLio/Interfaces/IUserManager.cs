@@ -9,4 +9,6 @@ public interface IUserManager
     UserInfo CurrentUser { get; }
     Task<UserInfo> LoadCurrentUserAsync();
     Task<ContactModel> GetCurrentUserContactModelAsync();
+    /// <summary>The providers who can sign session notes.</summary>
+    Task<IEnumerable<ProviderInfo>> GetProvidersAsync();
 }

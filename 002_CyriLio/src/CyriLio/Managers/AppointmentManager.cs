@@ -18,6 +18,9 @@ namespace CyriLio.Managers
             _appointmentProxy = appointmentProxy;
         }
 
+        public Task<IEnumerable<Appointment>> GetAppointmentsAsync() =>
+            _appointmentProxy.GetAppointmentsAsync();
+
         public Task<IEnumerable<AppointmentBillingLine>> GetAppointmentBillingDetailsAsync(int eventId) =>
             _appointmentProxy.GetAppointmentBillingAsync(eventId);
 
@@ -32,7 +35,35 @@ namespace CyriLio.Managers
         public async Task<SessionNoteResponse> GetSingleSessionNoteResponseAsync(int eventId, int segmentId, string templateId)
         {
             var response = await _appointmentProxy.GetSessionNoteResponseAsync(eventId, segmentId, templateId);
-            return response == null ? null : new SessionNoteResponse { SegmentId = response.SegmentId, TemplateId = response.TemplateId };
+            return response == null ? null : ToSessionNoteResponse(response);
         }
+
+        public async Task<SessionNoteResponse> SaveSessionNoteResponseAsync(int eventId, SessionNoteResponse response)
+        {
+            var saved = await _appointmentProxy.SaveSessionNoteResponseAsync(new NoteResponse
+            {
+                EventId = eventId,
+                SegmentId = response.SegmentId,
+                TemplateId = response.TemplateId,
+                StartTime = response.StartTime,
+                EndTime = response.EndTime,
+                Notes = response.Notes,
+                Signatures = response.Signatures
+            });
+            return ToSessionNoteResponse(saved);
+        }
+
+        public Task<Appointment> CompleteAppointmentAsync(int eventId, DateTime start, DateTime end) =>
+            _appointmentProxy.CompleteAppointmentAsync(eventId, start, end);
+
+        private static SessionNoteResponse ToSessionNoteResponse(NoteResponse response) => new SessionNoteResponse
+        {
+            SegmentId = response.SegmentId,
+            TemplateId = response.TemplateId,
+            StartTime = response.StartTime,
+            EndTime = response.EndTime,
+            Notes = response.Notes,
+            Signatures = response.Signatures?.ToList() ?? new List<NoteSignature>()
+        };
     }
 }

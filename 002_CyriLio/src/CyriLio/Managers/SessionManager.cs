@@ -35,8 +35,11 @@ namespace CyriLio.Managers
             await new SessionDataSetMapper().MapDataSet(dataSet, _userManager.CurrentUser.Id, _databaseProxy, _sessionProxy);
         }
 
+        /// <summary>The session's targets that are taken as trials (inline or pinned), in session order.</summary>
         public async Task<IEnumerable<BundleItemModel>> GetTrialBundleItems(int sessionId) =>
-            (await _databaseProxy.WhereAsync<BundleItemModel>(i => i.SessionId == sessionId)).OrderBy(i => i.SortOrder).ToList();
+            (await _databaseProxy.WhereAsync<BundleItemModel>(i => i.SessionId == sessionId
+                && (i.SessionType == SessionTrialType.Inline || i.SessionType == SessionTrialType.Pinned)))
+            .OrderBy(i => i.SortOrder).ToList();
 
         public Task<IEnumerable<SessionItemAbcTemplateModel>> GetAbcDataTemplateMapsForSession(int sessionId) =>
             _databaseProxy.WhereAsync<SessionItemAbcTemplateModel>(i => i.SessionId == sessionId);

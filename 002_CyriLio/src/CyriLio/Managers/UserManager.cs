@@ -26,5 +26,7 @@ namespace CyriLio.Managers
             var user = CurrentUser ?? await LoadCurrentUserAsync();
             return new ContactModel { Id = user.ContactId };
         }
+
+        public Task<IEnumerable<ProviderInfo>> GetProvidersAsync() => _userProxy.GetProvidersAsync();
     }
 }

@@ -31,7 +31,7 @@ namespace CyriLio.Pages
             var cardFrameStyle = new Style(typeof(Frame));
             cardFrameStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = 5f });
             cardFrameStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(10, 5, 10, 0) });
-            cardFrameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(10, 5) });
+            cardFrameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(10, 5) });
             resources.Add("CardFrameStyle", cardFrameStyle);
 
             var headerBarLabelStyle = new Style(typeof(Label));
@@ -305,6 +305,35 @@ namespace CyriLio.Pages
             inputLayout.InputView = timePicker;
 
             return inputLayout;
+        }
+
+        /// <summary>
+        /// One SessionNoteSummaryGroups entry: a card with the note's title in a header bar over its
+        /// answers, each shown through the read-only template selector.
+        /// </summary>
+        private View CreateSessionNoteGroupView()
+        {
+            var groupFrame = new Frame { Style = (Style)this.FindStaticResource("CardFrameStyle"), Padding = new Thickness(0) };
+
+            var groupStack = new StackLayout { Spacing = 0 };
+
+            var headerBar = new ContentView
+            {
+                BackgroundColor = (Color)this.FindStaticResource("CrDarkGray"),
+                Padding = new Thickness(10, 8)
+            };
+            var titleLabel = new Label { Style = (Style)this.FindStaticResource("HeaderBarLabelStyle") };
+            titleLabel.SetBinding(Label.TextProperty, "Title");
+            headerBar.Content = titleLabel;
+            groupStack.Children.Add(headerBar);
+
+            var itemsStack = new StackLayout { Padding = new Thickness(10, 5, 10, 10) };
+            itemsStack.SetBinding(BindableLayout.ItemsSourceProperty, "Items");
+            BindableLayout.SetItemTemplateSelector(itemsStack, (DataTemplateSelector)this.FindStaticResource("SessionNoteItemAppointmentSummaryTemplateSelector"));
+            groupStack.Children.Add(itemsStack);
+
+            groupFrame.Content = groupStack;
+            return groupFrame;
         }
 
         private StackLayout CreateSignatureRow(string text, string visibilityPath, Thickness margin)

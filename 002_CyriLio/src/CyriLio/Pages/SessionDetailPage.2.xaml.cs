@@ -28,6 +28,13 @@ namespace CyriLio.Pages
             _sessionDetailViewModel.EditEpaPlanViewEpaDetailTappedAction = OnEditEpaPlanViewEpaDetailTapped;
         }
 
+        /// <summary>The drawer is the main page's menu.</summary>
+        private bool IsDrawerOpen => Clinical.MainPage.Instance.IsPresented;
+
+        private void CloseDrawer() => Clinical.MainPage.Instance.IsPresented = false;
+
+        private void OnEditEpaPlanViewEpaDetailTapped() => CloseDrawer();
+
         private void OnActivityItemTapped(object sender, ItemEventArgs e)
         {
             CloseDrawer();

@@ -31,8 +31,11 @@ namespace CyriLio.ViewModels
             {
                 _comments = value;
                 RaisePropertyChanged();
+                RaisePropertyChanged(nameof(HasComments));
             }
         }
+
+        public bool HasComments => Comments.Any();
 
         private string _newComment;
         public string NewComment

@@ -14,6 +14,7 @@ namespace CyriLio.Pages
         private Grid TopControls;
         private Button PausePlayImage;
         private Grid TabView;
+        private Image TabletDrillDownImageView;
 
         /// <summary>
         /// Page resources win over application ones; a key missing from both throws from the
@@ -33,6 +34,7 @@ namespace CyriLio.Pages
         private void InitializeComponent()
         {
             sessionDetailPage = this;
+            TabletDrillDownImageView = new Image();
 
             // Page resources
             Resources = new ResourceDictionary();

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using CyriLio.Interfaces;
+using FreshMvvm;
+using Platform;
+using Xamarin.Forms;
+
+namespace CyriLio.Tests;
+
+/// <summary>
+/// The app started as example/ starts it: on the platform stand-in, against the backend stand-in, with a
+/// database file of the test's own.
+/// </summary>
+public static class AppStart
+{
+    public static async Task<App> StartAsync(BackendFixture backend)
+    {
+        Config.BackendServiceEndpoint = backend.Address;
+        Config.ApiKey = BackendFixture.ApiKey;
+        Config.DatabasePath = Path.Combine(Path.GetTempPath(), $"cyrilio-{Guid.NewGuid():N}.db");
+
+        PhonePlatform.Init();
+        var app = new App();
+        PhonePlatform.Start(app);
+        await Until(() => FreshIOC.Container.Resolve<IUserManager>().CurrentUser != null);
+        await Settle();
+        return app;
+    }
+
+    /// <summary>The page model of the page the user sees.</summary>
+    public static T Shown<T>() where T : class =>
+        PhonePlatform.ShownPage.BindingContext as T
+        ?? throw new InvalidOperationException($"{PhonePlatform.ShownPage.GetType().Name} is shown, not a page of {typeof(T).Name}.");
+
+    /// <summary>Runs a command as a tap does, then lets the work it started finish.</summary>
+    public static async Task Tap(System.Windows.Input.ICommand command, object parameter = null)
+    {
+        command.Execute(parameter);
+        await Settle();
+    }
+
+    /// <summary>Waits up to ten seconds for the condition.</summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 200 && !condition(); i++)
+            await Task.Delay(50);
+        if (!condition())
+            throw new TimeoutException("The app did not get there in ten seconds.");
+    }
+
+    /// <summary>Waits for a loading dialog to close, then a moment for what follows it.</summary>
+    public static async Task Settle()
+    {
+        await Task.Delay(100);
+        await Until(() => !UserDialogs.Instance.IsLoading);
+        await Task.Delay(100);
+    }
+}
