@@ -178,7 +178,7 @@ namespace Platform
         /// page's alerts back.
         /// </summary>
         private static void Enable(Page page) =>
-            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(page, true);
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(page, true);
 
         private static void Disappear(Page page) => ((IPageController)Leaf(page))?.SendDisappearing();
 

@@ -22,6 +22,10 @@ public static class AppStart
         Config.DatabasePath = Path.Combine(Path.GetTempPath(), $"cyrilio-{Guid.NewGuid():N}.db");
 
         PhonePlatform.Init();
+        // The app of the test before goes as a closed app goes: its shown page disappears, so its page
+        // model drops its message subscriptions.
+        if (Application.Current?.MainPage != null)
+            ((IPageController)PhonePlatform.ShownPage).SendDisappearing();
         var app = new App();
         PhonePlatform.Start(app);
         await Until(() => FreshIOC.Container.Resolve<IUserManager>().CurrentUser != null);
