@@ -210,7 +210,7 @@ namespace CyriLio.ViewModels
 			// this page is shown.
 			MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, "APP_ENTERING_FOREGROUND", async (a) => await LockUiAndRefreshTrials());
 
-			MessagingCenter.Subscribe<BaseTrialViewModel>(this, "SESSION_TIMER_STARTED_FROM_ALERT", async (a) => await LockUiAndRefreshTrials());
+			MessagingCenter.Subscribe<BaseTrialViewModel>(this, "SESSION_TIMER_STARTED_FROM_ALERT", async (a) => await LockUiAndRefreshTrials(a));
 
 			// Sent on every appearance, including the return from the pinned page, whose timers
 			// were kept alive.
@@ -252,10 +252,10 @@ namespace CyriLio.ViewModels
 			Application.Current.On<Android>().UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
 		}
 
-		private async Task LockUiAndRefreshTrials()
+		private async Task LockUiAndRefreshTrials(BaseTrialViewModel except = null)
 		{
 			_dialogHelper.ShowDialog("Loading");
-			await RefreshTrials();
+			await RefreshTrials(except);
 			_dialogHelper.HideDialog();
 		}
 	}

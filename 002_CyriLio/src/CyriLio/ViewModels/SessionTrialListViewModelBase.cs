@@ -72,7 +72,8 @@ namespace CyriLio.ViewModels
 			_trialManager = trialManager;
 		}
 
-		protected async Task RefreshTrials()
+		/// <summary>Restores every trial but except, a card that restored itself.</summary>
+		protected async Task RefreshTrials(BaseTrialViewModel except = null)
 		{
 			if (TrialList == null)
 				return;
@@ -83,7 +84,7 @@ namespace CyriLio.ViewModels
 				return;
 
 			_dialogHelper.ShowDialog("Loading");
-			await _trialManager.RestoreTrialResponses(TrialList, _sessionId);
+			await _trialManager.RestoreTrialResponses(TrialList.Where(t => t != except), _sessionId);
 			_dialogHelper.HideDialog();
 		}
 

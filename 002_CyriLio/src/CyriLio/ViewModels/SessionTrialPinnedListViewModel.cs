@@ -66,7 +66,7 @@ namespace CyriLio.ViewModels
 			base.ViewIsAppearing(sender, e);
 
 			// Paired with the unsubscribe in ViewIsDisappearing, so only the visible page reacts.
-			MessagingCenter.Instance.Subscribe<BaseTrialViewModel>(this, "SESSION_TIMER_STARTED_FROM_ALERT", async (vm) => await RefreshTrials());
+			MessagingCenter.Instance.Subscribe<BaseTrialViewModel>(this, "SESSION_TIMER_STARTED_FROM_ALERT", async (vm) => await RefreshTrials(vm));
 
 			// Since the opening and closing of the keyboard has been shown to often be janky, we've decided to move the page content up
 			// so that it always sits just above the keyboard

@@ -321,8 +321,9 @@ namespace CyriLio.ViewModels.Items.Trials
                     // if we actually started the timer 
                     if (startedTimer)
                     {
-                        // Announces the start to other subscribers. This card's SessionTimerExists
-                        // and SessionTimerIsActive are not changed here.
+                        // This card reads the running timer before the caller's change, and the
+                        // list refreshes the other cards, so no refresh overwrites that change.
+                        await Refresh();
                         MessagingCenter.Instance.Send(this, "SESSION_TIMER_STARTED_FROM_ALERT");
                     }
                     else
