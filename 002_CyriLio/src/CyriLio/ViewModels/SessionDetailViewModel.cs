@@ -249,8 +249,7 @@ namespace CyriLio.ViewModels
         public ICommand OpenSessionCommentsCommand => _openSessionCommentsCommand ??= new CanExecuteCommand(async () =>
         {
             var targets = (await _sessionManager.GetTrialBundleItems(_sessionId)).Where(i => i.AllowComments).ToList();
-            var unresolved = (await _databaseProxy.WhereAsync<SessionBundleLoadItemDetails_CommentsModel>(c => c.SessionId == _sessionId && c.ResolvedAt == null))
-                .ToList();
+            var unresolved = await GetUnresolvedComments();
 
             var choices = targets.Select(t =>
             {
@@ -404,9 +403,11 @@ namespace CyriLio.ViewModels
             }
         }
 
-        private async Task RefreshMessageCount() =>
-            UnresolvedMessageCount = (await _databaseProxy.WhereAsync<SessionBundleLoadItemDetails_CommentsModel>(c => c.SessionId == _sessionId && c.ResolvedAt == null))
-                .Count();
+        private async Task RefreshMessageCount() => UnresolvedMessageCount = (await GetUnresolvedComments()).Count;
+
+        private async Task<List<SessionBundleLoadItemDetails_CommentsModel>> GetUnresolvedComments() =>
+            (await _databaseProxy.WhereAsync<SessionBundleLoadItemDetails_CommentsModel>(c => c.SessionId == _sessionId && c.ResolvedAt == null))
+            .ToList();
 
         private async Task RefreshTimer()
         {
