@@ -1,54 +1,30 @@
-using System;
-using System.IO;
 using System.Threading.Tasks;
 using Bramenex.Api.Client.Proxies;
 using CyriLio.Interfaces;
-using CyriLio.Managers;
-using ElteFen.Core.Database;
+using ElteFen.Core.Interfaces;
 using FreshMvvm;
 
 namespace CyriLio.Tests;
 
 /// <summary>
-/// The app's managers joined as the app joins them, over a database file of the test's own and the
-/// backend stand-in, and registered in FreshIOC for the view models that resolve them.
+/// The managers of the app started by AppStart, as App registers them in FreshIOC, with the sample
+/// session loaded.
 /// </summary>
 public sealed class AppServices
 {
-    private AppServices(BackendFixture backend, string apiKey)
+    public IDatabaseProxy Database { get; } = FreshIOC.Container.Resolve<IDatabaseProxy>();
+    public SessionProxy SessionProxy { get; } = FreshIOC.Container.Resolve<SessionProxy>();
+    public IUserManager Users { get; } = FreshIOC.Container.Resolve<IUserManager>();
+    public ISessionManager Sessions { get; } = FreshIOC.Container.Resolve<ISessionManager>();
+    public ITrialTimerManager TrialTimers { get; } = FreshIOC.Container.Resolve<ITrialTimerManager>();
+    public ISessionTimerManager SessionTimers { get; } = FreshIOC.Container.Resolve<ISessionTimerManager>();
+    public ITrialManager Trials { get; } = FreshIOC.Container.Resolve<ITrialManager>();
+    public IGraphingManager Graphing { get; } = FreshIOC.Container.Resolve<IGraphingManager>();
+
+    public static async Task<AppServices> StartAsync(BackendFixture backend)
     {
-        Database = new DatabaseProxy(Path.Combine(Path.GetTempPath(), $"cyrilio-{Guid.NewGuid():N}.db"));
-        SessionProxy = backend.SessionProxy(apiKey);
-        Users = new UserManager(new UserProxy(backend.Address, BackendFixture.ApiKey));
-        Sessions = new SessionManager(Database, SessionProxy, Users);
-        TrialTimers = new TrialTimerManager(Database, Users);
-        SessionTimers = new SessionTimerManager(Database, SessionProxy, Users);
-        Trials = new TrialManager(Database, Users);
-        Graphing = new GraphingManager(Database, SessionProxy, Users, Trials);
-
-        FreshIOC.Container.Register<IUserManager>(Users);
-        FreshIOC.Container.Register<ISessionManager>(Sessions);
-        FreshIOC.Container.Register<ITrialTimerManager>(TrialTimers);
-        FreshIOC.Container.Register<ISessionTimerManager>(SessionTimers);
-        FreshIOC.Container.Register<ITrialManager>(Trials);
-        FreshIOC.Container.Register<IGraphingManager>(Graphing);
-        FreshIOC.Container.Register<IDialogHelper>(new DialogHelper());
-    }
-
-    public DatabaseProxy Database { get; }
-    public SessionProxy SessionProxy { get; }
-    public UserManager Users { get; }
-    public SessionManager Sessions { get; }
-    public TrialTimerManager TrialTimers { get; }
-    public SessionTimerManager SessionTimers { get; }
-    public TrialManager Trials { get; }
-    public GraphingManager Graphing { get; }
-
-    /// <summary>Signs in and loads the sample session; apiKey is the one the session's data calls use.</summary>
-    public static async Task<AppServices> StartAsync(BackendFixture backend, string apiKey = BackendFixture.ApiKey)
-    {
-        var services = new AppServices(backend, apiKey);
-        await services.Users.LoadCurrentUserAsync();
+        await AppStart.StartAsync(backend);
+        var services = new AppServices();
         await services.Sessions.LoadSessionAsync(BackendFixture.SessionId);
         return services;
     }

@@ -5,8 +5,6 @@ using Acr.UserDialogs;
 using CyriLio.ViewModels;
 using CyriLio.ViewModels.Items.Trials;
 using FreshMvvm;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace CyriLio.Tests;
@@ -19,7 +17,6 @@ public class TrialResponseTests : IClassFixture<BackendFixture>
     public TrialResponseTests(BackendFixture backend)
     {
         _backend = backend;
-        Device.Info = new PhoneInfo();
     }
 
     // The trial list as the app opens it: its Init builds the cards and restores their answers.
@@ -73,12 +70,5 @@ public class TrialResponseTests : IClassFixture<BackendFixture>
         Assert.False((await Card<TimeSamplingTrialViewModel>(reopened)).TimeSampleIntervalResponses.Single(r => r.TrialNumber == 1).IsCorrect);
         Assert.Equal(taskPrompt.Id, (await Card<TaskAnalysisTrialViewModel>(reopened)).TaskAnalysisResponses.Single(r => r.TrialNumber == 1).SelectedPrompt.Id);
         Assert.Single(await app.Database.WhereAsync<ElteFen.Core.Models.SessionTrialItems.DurationTrialModel>(d => d.BundleItemId == 106));
-    }
-
-    private sealed class PhoneInfo : DeviceInfo
-    {
-        public override Size PixelScreenSize => new Size(1080, 1920);
-        public override Size ScaledScreenSize => new Size(360, 640);
-        public override double ScalingFactor => 3;
     }
 }
