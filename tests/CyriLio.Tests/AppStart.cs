@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using CyriLio.Interfaces;
+using CyriLio.ViewModels;
 using FreshMvvm;
 using Platform;
 using Xamarin.Forms;
@@ -31,6 +33,31 @@ public static class AppStart
         await Until(() => FreshIOC.Container.Resolve<IUserManager>().CurrentUser != null);
         await Settle();
         return app;
+    }
+
+    /// <summary>Starts the app and taps today's appointment on the appointment list.</summary>
+    public static async Task<SessionDetailViewModel> OpenSession(BackendFixture backend)
+    {
+        await StartAsync(backend);
+        var today = Shown<AppointmentSearchViewModel>().SearchResults.Single(a => a.SessionId == BackendFixture.SessionId);
+        await Tap(today.AppointmentTappedCommand);
+        return Shown<SessionDetailViewModel>();
+    }
+
+    /// <summary>The session page's trials button; the list has loaded once its ABC toolbar is enabled.</summary>
+    public static async Task<SessionTrialListViewModel> OpenTrialList(SessionDetailViewModel session)
+    {
+        await Tap(session.GotoTrialsPageCommand);
+        var list = Shown<SessionTrialListViewModel>();
+        await Until(() => !list.AbcToolbarDisabled);
+        return list;
+    }
+
+    /// <summary>The back button.</summary>
+    public static async Task Back()
+    {
+        await PhonePlatform.ShownPage.Navigation.PopAsync();
+        await Settle();
     }
 
     /// <summary>The page model of the page the user sees.</summary>

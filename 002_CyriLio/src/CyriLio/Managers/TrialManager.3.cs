@@ -270,7 +270,7 @@ namespace CyriLio.Managers
                                 taskAnalysisViewModel.FocusItemCount++;
                             }
 
-                            task?.Prompts?.ForEach(p => newAnswer.PromptChoices.Add(p));
+                            task?.Prompts?.ForEach(p => newAnswer.PromptChoices.Add(p.ForTrial(i, task.IsCurrentFocus)));
 
                             taskVm.TaskAnalysisResponses.Add(newAnswer);
                         }
@@ -320,10 +320,8 @@ namespace CyriLio.Managers
                         int nextTrial = 1;
                         if (percentIndTrials != null && percentIndTrials.Any())
                         {
-                            // The prompt choices are fetched once and the same instances are added
-                            // to every trial's answer. Marking a prompt positive for one trial
-                            // therefore shows it as positive in every trial that shares that
-                            // instance.
+                            // The prompt choices are fetched once; every trial's answer gets copies
+                            // of its own.
                             var percentTaskInd = (await GetTrialPromptChoices(vm.SessionId, vm.BundleItemId, true)).ToList();
 
                             // Unlike the Percent Correct case, bundleItem is dereferenced here
@@ -341,7 +339,7 @@ namespace CyriLio.Managers
 
                                 newAnswer.PromptSelectionChanged += prompt => UpdateIndependentTrialResult(vm, prompt);
 
-                                percentTaskInd.ForEach(p => newAnswer.PromptChoices.Add(p));
+                                percentTaskInd.ForEach(p => newAnswer.PromptChoices.Add(p.ForTrial(indEntity.TrialIndex)));
 
                                 var wasPositive = newAnswer.PromptChoices?.FirstOrDefault(p => p.Id == indEntity.PromptId);
 

@@ -35,7 +35,7 @@ namespace CyriLio.Managers
             var criteria = await _databaseProxy.WhereAsync<SessionBundleLoadItems_CriterionModel>(i => i.SessionId == sessionId && i.ItemId == itemId);
             var currentCriteria = criteria.FirstOrDefault(i => i.IsCurrent.HasValue && i.IsCurrent.Value);
             // The default prompt list has duplicates removed by TrialPromptEqualityComparer. This
-            // same list instance is shared by every step that gets it.
+            // same list instance is shared by every step that gets it; a restored answer copies it.
             var dataAdditionalPrompts = (await GetTrialPromptChoices(sessionId, itemId, true)).Distinct(new TrialPromptEqualityComparer()).ToList();
 
             var trial = 0;
@@ -245,7 +245,7 @@ namespace CyriLio.Managers
         }
         
         /// <summary>
-        /// Matching titles are removed case-insensitively and then the shared NR and ERR items are
+        /// Matching titles are removed case-insensitively and then new NR and ERR items are
         /// appended. So they always appear exactly once and always last, whatever was there before.
         /// </summary>
         private void AddNrErrIfNotExist(List<TrialPrompt> promptingStrategies)
@@ -277,7 +277,7 @@ namespace CyriLio.Managers
         #region Lookups and updates
 
         /// <summary>
-        /// The item's prompt levels in stored order. With includeDefaultPrompts the shared IND item
+        /// The item's prompt levels in stored order. With includeDefaultPrompts a new IND item
         /// leads and NR and ERR close the list.
         /// </summary>
         public async Task<IEnumerable<TrialPrompt>> GetTrialPromptChoices(int sessionId, int itemId, bool includeDefaultPrompts = false)

@@ -7,10 +7,11 @@ namespace CyriLio.Models.Trials;
 /// </summary>
 public class TrialPrompt : BaseItem
 {
-    // The shared prompting items; their ids are the ones the backend reads as IND, NR and ERR.
-    public static TrialPrompt IndPromptingItem { get; } = new TrialPrompt { Id = -1, Title = "Independent", ShortTitle = "IND", SortOrder = -1 };
-    public static TrialPrompt NrPromptingItem { get; } = new TrialPrompt { Id = -2, Title = "No Response", ShortTitle = "NR", SortOrder = int.MaxValue - 1 };
-    public static TrialPrompt ErrPromptingItem { get; } = new TrialPrompt { Id = -3, Title = "Error", ShortTitle = "ERR", SortOrder = int.MaxValue };
+    // The default prompting items, a new one on each read; their ids are the ones the backend reads as
+    // IND, NR and ERR.
+    public static TrialPrompt IndPromptingItem => new TrialPrompt { Id = -1, Title = "Independent", ShortTitle = "IND", SortOrder = -1 };
+    public static TrialPrompt NrPromptingItem => new TrialPrompt { Id = -2, Title = "No Response", ShortTitle = "NR", SortOrder = int.MaxValue - 1 };
+    public static TrialPrompt ErrPromptingItem => new TrialPrompt { Id = -3, Title = "Error", ShortTitle = "ERR", SortOrder = int.MaxValue };
 
     public int Id { get; set; }
     public string Title { get; set; }
@@ -31,6 +32,10 @@ public class TrialPrompt : BaseItem
             OnPropertyChanged();
         }
     }
+
+    /// <summary>An unanswered prompt of its own for one trial's answer.</summary>
+    public TrialPrompt ForTrial(int trialNumber, bool isCurrentFocus = false) =>
+        new TrialPrompt { Id = Id, Title = Title, ShortTitle = ShortTitle, SortOrder = SortOrder, TrialNumber = trialNumber, IsCurrentFocus = isCurrentFocus };
 }
 
 public class TrialPromptEqualityComparer : IEqualityComparer<TrialPrompt>
