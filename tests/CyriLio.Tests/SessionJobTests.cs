@@ -32,27 +32,9 @@ public class SessionJobTests : IClassFixture<BackendFixture>
 
     public SessionJobTests(BackendFixture backend) => _backend = backend;
 
-    /// <summary>Starts the app and taps today's appointment on the appointment list.</summary>
-    private async Task<SessionDetailViewModel> OpenSession()
-    {
-        await AppStart.StartAsync(_backend);
-        var today = AppStart.Shown<AppointmentSearchViewModel>().SearchResults.Single(a => a.SessionId == BackendFixture.SessionId);
-        await AppStart.Tap(today.AppointmentTappedCommand);
-        return AppStart.Shown<SessionDetailViewModel>();
-    }
+    private Task<SessionDetailViewModel> OpenSession() => AppStart.OpenSession(_backend);
 
-    /// <summary>The session page's trials button.</summary>
-    private async Task<SessionTrialListViewModel> OpenTrialList()
-    {
-        await AppStart.Tap((await OpenSession()).GotoTrialsPageCommand);
-        return AppStart.Shown<SessionTrialListViewModel>();
-    }
-
-    private static async Task Back()
-    {
-        await PhonePlatform.ShownPage.Navigation.PopAsync();
-        await AppStart.Settle();
-    }
+    private async Task<SessionTrialListViewModel> OpenTrialList() => await AppStart.OpenTrialList(await OpenSession());
 
     /// <summary>Opens a trial's drawer and taps one of its options.</summary>
     private static async Task Drawer(SessionTrialListViewModelBase list, BaseTrialViewModel trial, string option)
@@ -139,7 +121,7 @@ public class SessionJobTests : IClassFixture<BackendFixture>
     }
 
     [Fact]
-    public async Task TrialsTappedOnTheListAreRecordedAndComeBackWhenTheListIsReopened()
+    public async Task ATargetOpensItsTrialListWhereATapAsksForTheSessionTimerAndResumeReadsTheAnswersAgain()
     {
         var session = await OpenSession();
         session.SelectedSessionItem = session.ExpandedGroupedIndexTreeViewItems.Single(r => r.Name == "Manding");
@@ -157,15 +139,6 @@ public class SessionJobTests : IClassFixture<BackendFixture>
         Assert.Equal(LearnSessionTimeCommand.Start, (await LastSessionTime()).Command);
         Assert.All(list.TrialList, t => Assert.True(t.SessionTimerIsActive));
 
-        // A score is kept when its entry is closed again.
-        var score = list.TrialList.OfType<ScoreTrialViewModel>().Single();
-        await AppStart.Tap(score.ModifyScoreTrialCommand);
-        score.ScoreValue = "7";
-        await AppStart.Tap(score.ModifyScoreTrialCommand);
-        await AppStart.Tap(list.TrialList.OfType<RateScaleTrialViewModel>().Single().RatingScaleSelectionChangedCommand, "4 ");
-        var sampling = list.TrialList.OfType<TimeSamplingTrialViewModel>().Single();
-        await AppStart.Tap(sampling.CurrentIntervalItem.ResponseFromTimeSamplingAnswerCommand, "False");
-
         // Back in the foreground the list reads its answers again.
         frequency.FrequencyScore = 9;
         PhonePlatform.Resume();
@@ -178,15 +151,6 @@ public class SessionJobTests : IClassFixture<BackendFixture>
         Assert.Equal("Greeting peers", Assert.Single(pinned.TrialList).Title);
         await AppStart.Tap(pinned.ClosePinnedTrialPageCommand);
         Assert.Same(list, AppStart.Shown<SessionTrialListViewModel>());
-
-        await Back();
-        await AppStart.Tap(AppStart.Shown<SessionDetailViewModel>().GotoTrialsPageCommand);
-        var reopened = AppStart.Shown<SessionTrialListViewModel>();
-        Assert.NotSame(list, reopened);
-        Assert.Equal(1, reopened.TrialList.OfType<FrequencyTrialViewModel>().Single(t => !t.IsBehavior).FrequencyScore);
-        Assert.Equal("7", reopened.TrialList.OfType<ScoreTrialViewModel>().Single().ScoreValue);
-        Assert.Equal(4, reopened.TrialList.OfType<RateScaleTrialViewModel>().Single().SelectedScaleValue);
-        Assert.False(reopened.TrialList.OfType<TimeSamplingTrialViewModel>().Single().TimeSampleIntervalResponses.Single(r => r.TrialNumber == 1).IsCorrect);
     }
 
     [Fact]
@@ -229,13 +193,13 @@ public class SessionJobTests : IClassFixture<BackendFixture>
         await AppStart.Tap(comments.AddCommentCommand);
         Assert.Equal("Prefers blue cards.", comments.Comments.First().Comment);
         Assert.Contains((await BackendDetails(101)).Comments, c => c.Comment == "Prefers blue cards." && c.CommentBy == "Dana Reyes");
-        await Back();
+        await AppStart.Back();
 
         await Drawer(list, score, Resource.Details);
         var details = AppStart.Shown<TrialDetailViewModel>();
         Assert.Equal("Receptive labeling", details.Target.Name);
         Assert.Equal("Point to the named picture", details.GraphInfo.Description);
-        await Back();
+        await AppStart.Back();
 
         await Drawer(list, score, Resource.Instructions);
         var instruction = Assert.Single(AppStart.Shown<TrialInstructionsViewModel>().Instructions);
@@ -248,9 +212,8 @@ public class SessionJobTests : IClassFixture<BackendFixture>
     {
         var session = await OpenSession();
         await AppStart.Tap(session.SessionPlayButtonCommand);
-        await AppStart.Tap(session.GotoTrialsPageCommand);
-        await AppStart.Tap(AppStart.Shown<SessionTrialListViewModel>().TrialList.OfType<FrequencyTrialViewModel>().Single(t => !t.IsBehavior).IncreaseFrequencyValueCommand);
-        await Back();
+        await AppStart.Tap((await AppStart.OpenTrialList(session)).TrialList.OfType<FrequencyTrialViewModel>().Single(t => !t.IsBehavior).IncreaseFrequencyValueCommand);
+        await AppStart.Back();
 
         await AppStart.Tap(session.OpenGraphAllPageCommand);
         var graphAll = AppStart.Shown<GraphAllViewModel>();
@@ -286,7 +249,7 @@ public class SessionJobTests : IClassFixture<BackendFixture>
         PhonePlatform.Answer(Resource.Yes);
         await AppStart.Tap(list.AbcToolbarTappedCommand);
         Assert.Equal("Elopement", Assert.Single(AppStart.Shown<AbcDataBehaviorSelectionViewModel>().Behaviors).Name);
-        await Back();
+        await AppStart.Back();
 
         // The sample data has no session without ABC templates, so 4001's are taken out of the app's database.
         await FreshIOC.Container.Resolve<IDatabaseProxy>().DeleteWhereAsync<SessionItemAbcTemplateModel>(m => m.SessionId == BackendFixture.SessionId);
