@@ -19,6 +19,15 @@ public static class AppStart
 {
     public static async Task<App> StartAsync(BackendFixture backend)
     {
+        var app = Launch(backend);
+        await Until(() => FreshIOC.Container.Resolve<IUserManager>().CurrentUser != null);
+        await Settle();
+        return app;
+    }
+
+    /// <summary>Points the settings at the backend and starts a new app, whether the backend is up or not.</summary>
+    public static App Launch(BackendFixture backend)
+    {
         Config.BackendServiceEndpoint = backend.Address;
         Config.ApiKey = BackendFixture.ApiKey;
         Config.DatabasePath = Path.Combine(Path.GetTempPath(), $"cyrilio-{Guid.NewGuid():N}.db");
@@ -30,8 +39,6 @@ public static class AppStart
             ((IPageController)PhonePlatform.ShownPage).SendDisappearing();
         var app = new App();
         PhonePlatform.Start(app);
-        await Until(() => FreshIOC.Container.Resolve<IUserManager>().CurrentUser != null);
-        await Settle();
         return app;
     }
 

@@ -19,22 +19,28 @@ public sealed class BackendFixture : IDisposable
     public const int SessionId = 4001;
     public const int AppointmentId = 3001;
 
-    private readonly Process _process;
+    private readonly string _root;
+    private Process _process;
 
     public BackendFixture()
     {
-        var root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "CyriLio.sln"))) root = Path.GetDirectoryName(root);
-        var backend = Directory.GetFiles(Path.Combine(root, "stubs", "Backend", "bin"), "Backend.dll", SearchOption.AllDirectories).First();
+        _root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(_root, "CyriLio.sln"))) _root = Path.GetDirectoryName(_root);
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         Address = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
         listener.Stop();
+        Start();
+    }
 
+    /// <summary>Starts the backend at Address with the sample data as it ships.</summary>
+    public void Start()
+    {
+        var backend = Directory.GetFiles(Path.Combine(_root, "stubs", "Backend", "bin"), "Backend.dll", SearchOption.AllDirectories).First();
         _process = Process.Start(new ProcessStartInfo("dotnet")
         {
-            ArgumentList = { backend, Path.Combine(root, "stubs", "Backend", "sample-data.json"), "--urls", Address },
+            ArgumentList = { backend, Path.Combine(_root, "stubs", "Backend", "sample-data.json"), "--urls", Address },
             RedirectStandardOutput = true,
             RedirectStandardError = true
         });
@@ -57,13 +63,16 @@ public sealed class BackendFixture : IDisposable
         throw new InvalidOperationException("the backend stand-in did not start");
     }
 
+    public void Stop()
+    {
+        _process.Kill(true);
+        _process.WaitForExit();
+        _process.Dispose();
+    }
+
     public string Address { get; }
 
     public SessionProxy SessionProxy(string apiKey = ApiKey) => new SessionProxy(Address, apiKey);
 
-    public void Dispose()
-    {
-        _process.Kill(true);
-        _process.Dispose();
-    }
+    public void Dispose() => Stop();
 }

@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Linq;
 using System.Threading.Tasks;
 using CyriLio.Interfaces;
@@ -12,6 +9,7 @@ using ElteFen.Core.Models.SessionDataSet;
 using ElteFen.Core.Models;
 using FreshMvvm;
 using Platform;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CyriLio.Tests;
@@ -39,21 +37,25 @@ public class StartTests : IClassFixture<BackendFixture>
         AppStart.Shown<MapViewModel>();
     }
 
-    /// <summary>A backend that cannot be reached at the start shows the offline banner; the app stays up.</summary>
+    /// <summary>
+    /// Started while the backend cannot be reached, the list says offline; once the backend is back, the
+    /// menu's Appointments shows the list and an appointment opens its session.
+    /// </summary>
     [Fact]
-    public async Task WithoutTheBackendTheShownPageSaysOffline()
+    public async Task StartedWithoutTheBackendTheAppSaysOfflineAndOpensASessionOnceItIsBack()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Config.BackendServiceEndpoint = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
-        listener.Stop();
-        Config.DatabasePath = Path.Combine(Path.GetTempPath(), $"cyrilio-{Guid.NewGuid():N}.db");
-
-        PhonePlatform.Init();
-        PhonePlatform.Start(new App());
-
+        _backend.Stop();
+        AppStart.Launch(_backend);
         await AppStart.Until(() => AppStart.Shown<AppointmentSearchViewModel>().ShowOfflineBanner);
         Assert.Contains(Resources.Resource.Offline, PhonePlatform.Describe());
+
+        _backend.Start();
+        var menu = (StackLayout)((ContentPage)MainPage.Instance.Master).Content;
+        await AppStart.Tap(menu.Children.OfType<Button>().Single(b => b.Text == "Appointments").Command);
+        var list = AppStart.Shown<AppointmentSearchViewModel>();
+        Assert.False(list.ShowOfflineBanner);
+        await AppStart.Tap(list.SearchResults.Single(a => a.SessionId == BackendFixture.SessionId).AppointmentTappedCommand);
+        Assert.Equal("Milo Carter", AppStart.Shown<SessionDetailViewModel>().Title);
     }
 
     /// <summary>Each page of the route, pushed through FreshMvvm with its view model, loads: no missing resource, type or binding.</summary>

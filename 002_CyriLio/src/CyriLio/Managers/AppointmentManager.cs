@@ -12,14 +12,21 @@ namespace CyriLio.Managers
     public class AppointmentManager : IAppointmentManager
     {
         private readonly AppointmentProxy _appointmentProxy;
+        private readonly IUserManager _userManager;
 
-        public AppointmentManager(AppointmentProxy appointmentProxy)
+        public AppointmentManager(AppointmentProxy appointmentProxy, IUserManager userManager)
         {
             _appointmentProxy = appointmentProxy;
+            _userManager = userManager;
         }
 
-        public Task<IEnumerable<Appointment>> GetAppointmentsAsync() =>
-            _appointmentProxy.GetAppointmentsAsync();
+        /// <summary>A start without the backend left no user: the API key's user is loaded first.</summary>
+        public async Task<IEnumerable<Appointment>> GetAppointmentsAsync()
+        {
+            if (_userManager.CurrentUser == null)
+                await _userManager.LoadCurrentUserAsync();
+            return await _appointmentProxy.GetAppointmentsAsync();
+        }
 
         public Task<IEnumerable<AppointmentBillingLine>> GetAppointmentBillingDetailsAsync(int eventId) =>
             _appointmentProxy.GetAppointmentBillingAsync(eventId);
