@@ -21,9 +21,6 @@ public class BackendState
     private int _nextDataId;
     private int _nextCommentId;
 
-    /// <summary>What PUT /sessions/{id}/data received, kept as sent.</summary>
-    public List<SessionDataPutRequest> ReceivedSessionData { get; } = new();
-
     public BackendState(DataFile data)
     {
         _data = data;
@@ -147,7 +144,6 @@ public class BackendState
     {
         lock (_lock)
         {
-            ReceivedSessionData.Add(request);
             var prompts = (session.LoadItems?.DataAdditional ?? Enumerable.Empty<SessionBundleLoadItems_DataAdditional>()).ToList();
             foreach (var value in request.Values ?? new List<SessionItemSetValuePutRequest>())
             {

@@ -16,9 +16,6 @@ namespace FreshMvvm
 
         public Page CurrentPage { get; set; }
 
-        /// <summary>The page model whose CoreMethods pushed this one (null for a root).</summary>
-        public FreshBasePageModel PreviousPageModel { get; set; }
-
         /// <summary>Called once, after the page is built and bound, with the data given to the push.</summary>
         public virtual void Init(object initData) { }
 
@@ -29,11 +26,10 @@ namespace FreshMvvm
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null) =>
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
-        internal void Attach(Page page, FreshBasePageModel previous)
+        internal void Attach(Page page)
         {
             CurrentPage = page;
-            PreviousPageModel = previous;
-            CoreMethods = new PageModelCoreMethods(page, this);
+            CoreMethods = new PageModelCoreMethods(page);
             page.BindingContext = this;
             page.Appearing += ViewIsAppearing;
             page.Disappearing += ViewIsDisappearing;
@@ -45,18 +41,15 @@ namespace FreshMvvm
         public static Page ResolvePageModel<T>(object initData) where T : FreshBasePageModel =>
             ResolvePageModel(typeof(T), initData);
 
-        public static Page ResolvePageModel(Type pageModelType, object initData) =>
-            ResolvePageModel(pageModelType, initData, null);
-
         /// <summary>
         /// Builds the page model and its page through FreshIOC (a page constructor that takes the page model gets
         /// this instance), binds them, then calls Init(initData).
         /// </summary>
-        internal static Page ResolvePageModel(Type pageModelType, object initData, FreshBasePageModel previous)
+        public static Page ResolvePageModel(Type pageModelType, object initData)
         {
             var pageModel = (FreshBasePageModel)FreshIOC.Container.Resolve(pageModelType);
             var page = (Page)FreshIOC.Container.Create(GetPageType(pageModelType), pageModel);
-            pageModel.Attach(page, previous);
+            pageModel.Attach(page);
             pageModel.Init(initData);
             return page;
         }
@@ -70,14 +63,11 @@ namespace FreshMvvm
         }
     }
 
-    /// <summary>A NavigationPage that roots a page stack; named by the caller.</summary>
+    /// <summary>A NavigationPage that roots a page stack.</summary>
     public class FreshNavigationContainer : NavigationPage
     {
-        public FreshNavigationContainer(Page root, string name) : base(root)
+        public FreshNavigationContainer(Page root) : base(root)
         {
-            NavigationServiceName = name;
         }
-
-        public string NavigationServiceName { get; }
     }
 }

@@ -18,17 +18,15 @@ namespace FreshMvvm
     public class PageModelCoreMethods : IPageModelCoreMethods
     {
         private readonly Page _page;
-        private readonly FreshBasePageModel _pageModel;
 
-        public PageModelCoreMethods(Page page, FreshBasePageModel pageModel)
+        public PageModelCoreMethods(Page page)
         {
             _page = page;
-            _pageModel = pageModel;
         }
 
         public Task PushPageModel<T>(object data, bool modal = false, bool animate = true) where T : FreshBasePageModel
         {
-            var page = FreshPageModelResolver.ResolvePageModel(typeof(T), data, _pageModel);
+            var page = FreshPageModelResolver.ResolvePageModel(typeof(T), data);
             return modal ? _page.Navigation.PushModalAsync(page, animate) : _page.Navigation.PushAsync(page, animate);
         }
 
@@ -38,8 +36,8 @@ namespace FreshMvvm
         /// <summary>Shows the page model's page as the root of a new navigation stack, pushed modally.</summary>
         public Task PushPageModelWithNewNavigation<T>(object data, bool animate = true) where T : FreshBasePageModel
         {
-            var page = FreshPageModelResolver.ResolvePageModel(typeof(T), data, _pageModel);
-            return _page.Navigation.PushModalAsync(new FreshNavigationContainer(page, typeof(T).FullName), animate);
+            var page = FreshPageModelResolver.ResolvePageModel(typeof(T), data);
+            return _page.Navigation.PushModalAsync(new FreshNavigationContainer(page), animate);
         }
 
         public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) =>

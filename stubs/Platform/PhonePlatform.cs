@@ -83,8 +83,6 @@ namespace Platform
             Appear(ShownPage);
         }
 
-        public static void Sleep() => _application.SendSleep();
-
         public static void Resume()
         {
             _application.SendResume();

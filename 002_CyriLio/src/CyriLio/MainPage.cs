@@ -51,7 +51,7 @@ public class MainPage : CrMasterDetailPage
     {
         SelectedMenuItem = item;
         var page = FreshPageModelResolver.ResolvePageModel(MenuEntries[item].PageModel, null);
-        Detail = new FreshNavigationContainer(page, item.ToString());
+        Detail = new FreshNavigationContainer(page);
         InvalidateDrawer();
     }
 
