@@ -29,7 +29,8 @@ public static class SessionTimerHelper
         }
     }
 
-    private static async Task<Location> GetLastKnownLocation()
+    /// <summary>The device's last known location; null when none can be had.</summary>
+    public static async Task<Location> GetLastKnownLocation()
     {
         try
         {

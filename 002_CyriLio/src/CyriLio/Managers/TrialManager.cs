@@ -16,11 +16,13 @@ namespace CyriLio.Managers
     {
         private readonly IDatabaseProxy _databaseProxy;
         private readonly IUserManager _userManager;
+        private readonly ITrialTimerManager _trialTimerManager;
 
-        public TrialManager(IDatabaseProxy databaseProxy, IUserManager userManager)
+        public TrialManager(IDatabaseProxy databaseProxy, IUserManager userManager, ITrialTimerManager trialTimerManager)
         {
             _databaseProxy = databaseProxy;
             _userManager = userManager;
+            _trialTimerManager = trialTimerManager;
         }
 
         #region Methods
@@ -267,7 +269,7 @@ namespace CyriLio.Managers
             var bundleItem = await GetTrial(vm.BundleItemId, vm.SessionId);
             var datum = await GetSessionDatum(vm.SessionId, vm.BundleItemId);
             var mostRecentTimer = await GetMostRecentSessionTimer(vm.SessionId);
-            var trialTimers = await GetTrialTimers(vm.SessionId, vm.BundleItemId);
+            var trialTimers = await _trialTimerManager.GetTrialTimersForSession(vm.SessionId, vm.BundleItemId);
 
             await RestoreTrialResponses(vm, bundleItem, datum, mostRecentTimer, trialTimers);
         }
@@ -316,13 +318,7 @@ namespace CyriLio.Managers
                 return;
             }
 
-            foreach (var timer in await GetTrialTimers(vm.SessionId, vm.BundleItemId))
-            {
-                if (!timer.IsActive) continue;
-                timer.End = now;
-                timer.TimeStamp = now;
-                await _databaseProxy.SaveAsync(timer);
-            }
+            await _trialTimerManager.EndTrialTimers(vm.SessionId, now, vm.BundleItemId);
         }
 
         public async Task DeleteTrialTimers(int sessionId, int bundleItemId)
@@ -358,14 +354,11 @@ namespace CyriLio.Managers
         private async Task<IEnumerable<SessionBundleLoadItems_DatumModel>> GetSessionDataBySessionId(int sessionId) =>
             await _databaseProxy.WhereAsync<SessionBundleLoadItems_DatumModel>(i => i.SessionId == sessionId);
 
-        private async Task<IEnumerable<TrialTimerModel>> GetTrialTimers(int sessionId, int bundleItemId) =>
-            (await GetTrialTimers(sessionId)).Where(i => i.BundleItemId == bundleItemId).ToList();
-
         /// <summary>
         /// The item's timed intervals added up, the running one up to now.
         /// </summary>
         private async Task<TimeSpan> GetTrialDuration(int sessionId, int itemId) =>
-            TimeSpan.FromSeconds((await GetTrialTimers(sessionId, itemId)).Sum(i => i.Duration.TotalSeconds));
+            TimeSpan.FromSeconds((await _trialTimerManager.GetTrialTimersForSession(sessionId, itemId)).Sum(i => i.Duration.TotalSeconds));
 
         private static IEnumerable<int> GetTaskCriteriaIds(IEnumerable<SessionBundleLoadItems_CriterionModel> criteria, SessionBundleLoadItems_TaskModel task) =>
             criteria.Where(i => i.Task == task.Id).Select(i => i.Id).ToList();

@@ -31,11 +31,12 @@ namespace CyriLio.Managers
             }
         }
 
-        public async Task EndTrialTimers(int sessionId, DateTime end)
+        /// <summary>Ends the running timers of the session, or of its one item.</summary>
+        public async Task EndTrialTimers(int sessionId, DateTime end, int? bundleItemId = null)
         {
             var userId = _userManager.CurrentUser.Id;
 
-            foreach (var timer in (await GetTimers(sessionId, userId)).Where(t => t.IsActive))
+            foreach (var timer in (await GetTimers(sessionId, userId)).Where(t => t.IsActive && (bundleItemId == null || t.BundleItemId == bundleItemId)))
             {
                 timer.End = end;
                 timer.TimeStamp = end;

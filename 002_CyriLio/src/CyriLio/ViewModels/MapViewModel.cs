@@ -2,8 +2,10 @@ using System.Globalization;
 using System.Net.Http;
 using System.Windows.Input;
 using Bramenex.Api.Client.Models;
+using CyriLio.Helpers;
 using CyriLio.Interfaces;
 using CyriLio.Models.Map;
+using CyriLio.Views;
 using Xamarin.Essentials;
 
 namespace CyriLio.ViewModels
@@ -17,7 +19,6 @@ namespace CyriLio.ViewModels
     public class MapViewModel : ViewModelBase
     {
         public const string LocationReadyMessage = "MAP_PAGE_LOCATION_READY";
-        public const string MarkerTappedMessage = "MAP_PAGE_MARKER_TAPPED";
 
         private readonly IAppointmentManager _appointmentManager;
         private List<Appointment> _appointments = new List<Appointment>();
@@ -104,20 +105,20 @@ namespace CyriLio.ViewModels
         {
             base.ViewIsAppearing(sender, e);
 
-            MessagingCenter.Subscribe<Xamarin.Forms.Maps.Map, CrPin>(this, MarkerTappedMessage, (map, pin) => SelectedCrPin = pin);
-            MessagingCenter.Subscribe<Xamarin.Forms.Maps.Map>(this, MarkerTappedMessage, map => SelectedCrPin = null);
+            MessagingCenter.Subscribe<Xamarin.Forms.Maps.Map, CrPin>(this, CrMap.MarkerTappedMessage, (map, pin) => SelectedCrPin = pin);
+            MessagingCenter.Subscribe<Xamarin.Forms.Maps.Map>(this, CrMap.MarkerTappedMessage, map => SelectedCrPin = null);
 
             await LoadPins();
 
-            UserLocation = await GetUserLocation();
+            UserLocation = await SessionTimerHelper.GetLastKnownLocation();
             if (UserLocation != null)
                 MessagingCenter.Send(this, LocationReadyMessage);
         }
 
         protected override void ViewIsDisappearing(object sender, EventArgs e)
         {
-            MessagingCenter.Unsubscribe<Xamarin.Forms.Maps.Map, CrPin>(this, MarkerTappedMessage);
-            MessagingCenter.Unsubscribe<Xamarin.Forms.Maps.Map>(this, MarkerTappedMessage);
+            MessagingCenter.Unsubscribe<Xamarin.Forms.Maps.Map, CrPin>(this, CrMap.MarkerTappedMessage);
+            MessagingCenter.Unsubscribe<Xamarin.Forms.Maps.Map>(this, CrMap.MarkerTappedMessage);
 
             base.ViewIsDisappearing(sender, e);
         }
@@ -162,19 +163,6 @@ namespace CyriLio.ViewModels
                 Address = appointment.Address,
                 Label = appointment.EventId.ToString(CultureInfo.InvariantCulture)
             };
-        }
-
-        private static async Task<Location> GetUserLocation()
-        {
-            try
-            {
-                return await Geolocation.GetLastKnownLocationAsync();
-            }
-            catch (Exception)
-            {
-                // No permission, no location service, or a platform without one.
-                return null;
-            }
         }
     }
 }

@@ -17,7 +17,7 @@ namespace ElteFen.Core.Database;
 /// holds one re-entrant lock, so the sync methods called from a RunInTransactionAsync action run
 /// inside that transaction, and no other call can slip into it.
 /// </summary>
-public class DatabaseProxy : IDatabaseProxy, IDisposable
+public class DatabaseProxy : IDatabaseProxy
 {
     /// <summary>The models the app stores; their tables are created when the database is first used.</summary>
     public static readonly IReadOnlyList<Type> StoredTypes = new[]
@@ -122,16 +122,6 @@ public class DatabaseProxy : IDatabaseProxy, IDisposable
 
     public int DeleteWhere<T>(Expression<Func<T, bool>> predicate) where T : new()
         => Locked(typeof(T), c => c.Table<T>().Delete(predicate));
-
-    public void Dispose()
-    {
-        lock (_gate)
-        {
-            _connection?.Close();
-            _connection = null;
-            _tables.Clear();
-        }
-    }
 
     /// <summary>Each item goes to its own runtime type's table; null items are skipped.</summary>
     private int SaveAll(IEnumerable<DatabaseEntity> items) => Locked(null, c =>
