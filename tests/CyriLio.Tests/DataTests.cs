@@ -38,6 +38,10 @@ public class DataTests : IClassFixture<BackendFixture>
         await app.Sessions.LoadSessionAsync(Session);
         Assert.Equal(first, await Counts());
         Assert.Single(await app.Sessions.GetAbcDataTemplateMapsForSession(Session));
+
+        // A session whose info holds no targets loads with none.
+        await app.Sessions.LoadSessionAsync(4002);
+        Assert.Empty(await app.Sessions.GetTrialBundleItems(4002));
     }
 
     [Fact]

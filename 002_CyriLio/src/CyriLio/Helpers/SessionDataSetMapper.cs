@@ -165,7 +165,7 @@ public class SessionDataSetMapper
 
     private async Task DownloadFiles(SessionDataset dataSet, SessionProxy sessionProxy)
     {
-        var items = dataSet.Info.BundleItems.Where(b => b.Type == Api.Client.Enums.LearnItemType.LearningVideo || b.Type == Api.Client.Enums.LearnItemType.EvzvBehaviorVideo);
+        var items = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(b => b.Type == Api.Client.Enums.LearnItemType.LearningVideo || b.Type == Api.Client.Enums.LearnItemType.EvzvBehaviorVideo);
         foreach (var item in items)
         {
             var media = await sessionProxy.GetSessionItemFileAsync(dataSet.SessionId, item.Id);
@@ -185,7 +185,7 @@ public class SessionDataSetMapper
 
     private async Task DownloadDataCombined(SessionDataset dataSet, SessionProxy sessionProxy)
     {
-        var combinedGraphBundleItems = dataSet.Info.BundleItems.Where(b => b.Type == Api.Client.Enums.LearnItemType.GraphCombined);
+        var combinedGraphBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(b => b.Type == Api.Client.Enums.LearnItemType.GraphCombined);
         // With no combined graph items, no request is sent.
         if (combinedGraphBundleItems.Any())
         {
@@ -218,7 +218,7 @@ public class SessionDataSetMapper
     private async Task<List<int>> DownloadAbcTemplates(SessionDataset dataSet, SessionProxy sessionProxy)
     {
         var abcTemplateIds = new List<int>();
-        var abcBundleItems = dataSet.Info.BundleItems.Where(i => i.IsBehavior);
+        var abcBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(i => i.IsBehavior);
         if (abcBundleItems.Any())
         {
             var items = abcBundleItems.Select(a => a.Id).ToList();
