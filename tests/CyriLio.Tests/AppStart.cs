@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -66,6 +67,10 @@ public static class AppStart
         await PhonePlatform.ShownPage.Navigation.PopAsync();
         await Settle();
     }
+
+    /// <summary>Every element below the given one, as the page holds them.</summary>
+    public static IEnumerable<Element> Descendants(Element element) =>
+        ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
 
     /// <summary>The page model of the page the user sees.</summary>
     public static T Shown<T>() where T : class =>

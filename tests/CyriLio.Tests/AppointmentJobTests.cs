@@ -174,10 +174,17 @@ public class AppointmentJobTests : IClassFixture<BackendFixture>
         await AppStart.Tap(provider.SectionTappedCommand);
         var sign = AppStart.Shown<SessionNoteSignatureViewModel>();
         var (picker, pad, clear) = SignaturePage();
+        // A signature made before any signer is chosen stays when one is chosen.
+        pad.AddStroke(Stroke);
+        var alerts = PhonePlatform.Alerts.Count;
+        picker.SelectedIndex = 1;
+        await AppStart.Settle();
+        Assert.Equal((0, true), (PhonePlatform.Alerts.Count - alerts, pad.Points.Any()));
+        pad.Clear();
         picker.SelectedIndex = 0;
         pad.AddStroke(Stroke);
 
-        var alerts = PhonePlatform.Alerts.Count;
+        alerts = PhonePlatform.Alerts.Count;
         picker.SelectedIndex = 1;
         await AppStart.Settle();
         Assert.Equal($"{Resource.ClearSignature}: {Resource.ChangingTheParticipantNameWillClearTheirSignature}", AlertSince(alerts));
@@ -195,6 +202,13 @@ public class AppointmentJobTests : IClassFixture<BackendFixture>
         await AppStart.Settle();
         Assert.Equal($"{Resource.ClearNameAndSignature}: {Resource.ClearingTheParticipantNameWillAlsoClearTheirSignature}", AlertSince(alerts));
         Assert.Equal((null, false), (sign.SelectedProvider, pad.Points.Any()));
+
+        // So does one made after the signer was cleared.
+        pad.AddStroke(Stroke);
+        alerts = PhonePlatform.Alerts.Count;
+        picker.SelectedIndex = 0;
+        await AppStart.Settle();
+        Assert.Equal((0, true), (PhonePlatform.Alerts.Count - alerts, pad.Points.Any()));
     }
 
     [Fact]
@@ -219,9 +233,7 @@ public class AppointmentJobTests : IClassFixture<BackendFixture>
         Assert.Contains("Manding at 80% independent.", PhonePlatform.Describe());
 
         // The times change only in edit mode.
-        static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
-        var times = Descendants(PhonePlatform.ShownPage).OfType<SfTextInputLayout>().Where(t => t.BindingContext == complete).ToList();
+        var times = AppStart.Descendants(PhonePlatform.ShownPage).OfType<SfTextInputLayout>().Where(t => t.BindingContext == complete).ToList();
         Assert.Equal(2, times.Count);
         Assert.All(times, t => Assert.True(t.InputTransparent));
         await AppStart.Tap(complete.EditButtonTappedCommand);

@@ -12,9 +12,10 @@ namespace CyriLio.Pages
     public partial class SessionNoteSignaturePage : ContentPage
     {
         /// <summary>
-        /// Last accepted picker index, used to detect a real change and to revert a declined one.
+        /// Last accepted picker index, -1 while no provider is chosen, used to detect a real change
+        /// and to revert a declined one.
         /// </summary>
-        private int _providerPickerCurrentSelectedIndex;
+        private int _providerPickerCurrentSelectedIndex = -1;
 
         private int ProviderPickerCurrentSelectedIndex
         {
@@ -85,7 +86,7 @@ namespace CyriLio.Pages
                         });
                     if (response)
                     {
-                        // The handler ignores -1, so this raises no second prompt.
+                        // The handler asks nothing for -1, so this raises no second prompt.
                         ProviderPicker.SelectedIndex = -1;
                         SignaturePad.Clear();
                     }
@@ -99,9 +100,9 @@ namespace CyriLio.Pages
         {
             if (BindingContext is SessionNoteSignatureViewModel viewModel)
             {
-                // Prompt only when a signature would be lost and the index really moved to another
-                // provider; -1 comes from clearing and is handled by ClearButton_Pressed.
-                if (viewModel.HasSignature && ProviderPicker.SelectedIndex != -1
+                // Prompt only when a signature would be lost and the index really moved from one
+                // provider to another; -1 comes from clearing and is handled by ClearButton_Pressed.
+                if (viewModel.HasSignature && ProviderPicker.SelectedIndex != -1 && ProviderPickerCurrentSelectedIndex != -1
                 && ProviderPicker.SelectedIndex != ProviderPickerCurrentSelectedIndex)
                 {
                     var response =
@@ -125,8 +126,7 @@ namespace CyriLio.Pages
                     else
                         ProviderPicker.SelectedIndex = ProviderPickerCurrentSelectedIndex;
                 }
-                else if (ProviderPicker.SelectedIndex != -1
-                && ProviderPicker.SelectedIndex != ProviderPickerCurrentSelectedIndex)
+                else if (ProviderPicker.SelectedIndex != ProviderPickerCurrentSelectedIndex)
                     ProviderPickerCurrentSelectedIndex = ProviderPicker.SelectedIndex;
             }
         }
