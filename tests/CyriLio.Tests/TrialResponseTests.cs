@@ -7,6 +7,8 @@ using CyriLio.ViewModels.Items.Trials;
 using ElteFen.Core.Interfaces;
 using ElteFen.Core.Models.SessionTrialItems;
 using FreshMvvm;
+using Platform;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CyriLio.Tests;
@@ -39,9 +41,10 @@ public class TrialResponseTests : IClassFixture<BackendFixture>
 
         // A score is kept when its entry is closed again.
         var score = Card<ScoreTrialViewModel>(list);
-        await AppStart.Tap(score.ModifyScoreTrialCommand);
-        score.ScoreValue = "7";
-        await AppStart.Tap(score.ModifyScoreTrialCommand);
+        var scoreEntry = AppStart.Descendants(PhonePlatform.ShownPage).OfType<Entry>().Single(e => e.BindingContext == score);
+        await AppStart.Tap(score.ModifyScoreTrialCommand, scoreEntry);
+        scoreEntry.Text = "7";
+        await AppStart.Tap(score.ModifyScoreTrialCommand, scoreEntry);
         await AppStart.Tap(Card<RateTrialViewModel>(list).IncreaseRateValueCommand);
         await AppStart.Tap(Card<FrequencyTrialViewModel>(list).IncreaseFrequencyValueCommand);
         await AppStart.Tap(Card<RateScaleTrialViewModel>(list).RatingScaleSelectionChangedCommand, "4");

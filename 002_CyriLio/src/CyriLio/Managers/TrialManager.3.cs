@@ -295,7 +295,7 @@ namespace CyriLio.Managers
 
                             lastTrialCount = allTasks.Max(t => t.TrialIndex);
 
-                            taskVm.TaskAnalysisResponses.ForEach(ta => ta.PromptChoices.OrderBy(p => p.SortOrder));
+                            taskVm.TaskAnalysisResponses.ForEach(ta => ta.PromptChoices = new ObservableCollection<TrialPrompt>(ta.PromptChoices.OrderBy(p => p.SortOrder)));
                         }
 
                         taskVm.CountPromptsAsNegative = await GetPromptsAsNegative(vm.SessionId, vm.BundleItemId);
@@ -353,7 +353,7 @@ namespace CyriLio.Managers
 
                             nextTrial = percentIndTrials.Max(t => t.TrialIndex) + 1;
 
-                            taskVm2.PercentIndependentResponses.ForEach(tvm => tvm.PromptChoices.OrderBy(p => p.SortOrder));
+                            taskVm2.PercentIndependentResponses.ForEach(tvm => tvm.PromptChoices = new ObservableCollection<TrialPrompt>(tvm.PromptChoices.OrderBy(p => p.SortOrder)));
                         }
 
                         taskVm2.CurrentTrial = nextTrial;

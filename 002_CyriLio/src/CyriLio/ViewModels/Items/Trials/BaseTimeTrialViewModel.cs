@@ -82,9 +82,8 @@ namespace CyriLio.ViewModels.Items.Trials
 
         private void StopTimerMessageHandler(SessionTrialListViewModel sessionTrialListViewModel)
         {
-            TimerIsActive = false;
             // With its handler gone, a pending tick no longer re-arms the timer, so counting
-            // stops.
+            // stops; TimerIsActive stays as it is, so ContinueTimer knows to count again.
             _timer.Elapsed -= OnTimerElapsed;
 
             MessagingCenter.Instance.Unsubscribe<SessionTrialListViewModel>(this, "KILL_TRIAL_TIMER");
@@ -100,9 +99,11 @@ namespace CyriLio.ViewModels.Items.Trials
             }
 
             // Removing before adding keeps exactly one handler attached. Removing an unattached
-            // handler does nothing.
+            // handler does nothing. Start re-arms a tick that fired while no handler was attached,
+            // and leaves a pending one alone.
             _timer.Elapsed -= OnTimerElapsed;
             _timer.Elapsed += OnTimerElapsed;
+            _timer.Start();
 
             MessagingCenter.Instance.Subscribe<SessionTrialListViewModel>(this, "KILL_TRIAL_TIMER", StopTimerMessageHandler);
             MessagingCenter.Instance.Unsubscribe<SessionTrialListViewModel>(this, "CONTINUE_TRIAL_TIMER");

@@ -126,7 +126,7 @@ namespace CyriLio.ViewModels.Items.Trials
                         {
                             entry.Focus();
                             // Places the cursor after the existing text so typing appends to it.
-                            entry.CursorPosition = entry.Text.Length;
+                            entry.CursorPosition = entry.Text?.Length ?? 0;
                         }
                         else if (!CanEditScoreValue && entry.IsFocused)
                         {
