@@ -13,6 +13,11 @@ namespace CyriLio.Pages
         public SessionTrialListPage()
         {
             InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
             // Receives only this message name, sent by a SessionTrialListViewModel with a
             // BaseTrialViewModel argument; the null source accepts any such sender.
             MessagingCenter.Instance.Subscribe<SessionTrialListViewModel, BaseTrialViewModel>(this, "SCROLL_TO_TRIAL",

@@ -15,16 +15,21 @@ namespace CyriLio.Pages
       public SessionTrialPinnedListPage()
       {
          InitializeComponent();
+      }
+
+      #endregion
+
+      #region Methods
+
+      protected override void OnAppearing()
+      {
+         base.OnAppearing();
 
          // A null source accepts scroll requests from any SessionTrialPinnedListViewModel, not
          // only this page's binding context.
          MessagingCenter.Instance.Subscribe<SessionTrialPinnedListViewModel, BaseTrialViewModel>(this,
             "SCROLL_TO_TRIAL", (vm, trial) => { this.pinnedListView?.ScrollTo(trial); }, null);
       }
-
-      #endregion
-
-      #region Methods
 
       protected override void OnDisappearing()
       {

@@ -40,6 +40,7 @@ namespace CyriLio.Views
                 BindingMode.OneWay,
                 propertyChanged: (bindable, oldValue, newValue) =>
                 {
+                    var commentBindableStackLayout = ((CommentList)bindable).commentBindableStackLayout;
                     // The list may have no rendered children yet, and indexing the last child
                     // would fail, so the scroll is skipped.
                     if (!((Layout<View>)commentBindableStackLayout).Children.Any())
@@ -58,7 +59,7 @@ namespace CyriLio.Views
                             {
                                 // A failed scroll is dropped without a retry; the list just stays
                                 // where it is.
-                                await commentScrollView.ScrollToAsync(lastComment, ScrollToPosition.End, false);
+                                await ((CommentList)bindable).commentScrollView.ScrollToAsync(lastComment, ScrollToPosition.End, false);
                             }
                             catch (ArgumentException)
                             {
@@ -84,11 +85,11 @@ namespace CyriLio.Views
                 BindingMode.TwoWay);
 
         /// <summary>
-        /// Static so the static Comments change callback can reach the views; the constructor
-        /// assigns them.
+        /// This list's own views, which the static Comments change callback reaches through the
+        /// bindable; the constructor assigns them.
         /// </summary>
-        private static ScrollView commentScrollView;
-        private static StackLayout commentBindableStackLayout;
+        private ScrollView commentScrollView;
+        private StackLayout commentBindableStackLayout;
         private string text;
         private Command<IComment> _onCommentSelectedCommand;
 
@@ -215,7 +216,7 @@ namespace CyriLio.Views
                         try
                         {
                             var lastComment = ((Layout<View>)commentBindableStackLayout).Children[((Layout<View>)commentBindableStackLayout).Children.Count - 1];
-                            await commentScrollView.ScrollToAsync(lastComment, ScrollToPosition.End, false);
+                            await commentScrollView.ScrollToAsync(lastComment, ScrollToPosition.End, shouldAnimate);
                         }
                         catch (ArgumentException)
                         {
