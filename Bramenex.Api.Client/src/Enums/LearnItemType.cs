@@ -29,16 +29,16 @@ public enum LearnItemType
     Video = 20,
     EvzvBehaviorVideo = 21,
 
-    // Other spellings of the trial kinds used across the app; each shares its kind's code.
-    Score = Data, TRS = Data, Scoring = Data, SCORE = Data, Score_Trial = Data,
-    Frequency = DataFrequency, TRF5 = DataFrequency, FREQUENCY = DataFrequency, Frequency_Trial = DataFrequency,
-    TimeSampling = DataSampling, TTS = DataSampling, TIME_SAMPLING = DataSampling, Time_Sampling_Trial = DataSampling,
-    PercentIndependent = DataPrompt, TPI = DataPrompt, Interval = DataPrompt, PERCENT_INDEPENDENT = DataPrompt, Percent_Independent_Trial = DataPrompt,
-    Rate = DataFrequency2, TRRA = DataFrequency2, RateTrial = DataFrequency2, RATE = DataFrequency2, Rate_Trial = DataFrequency2,
-    Duration = DataDuration, TRD = DataDuration, DURATION = DataDuration, Duration_Trial = DataDuration,
-    TaskAnalysis = DataTask, TTA = DataTask, TASK_ANALYSIS = DataTask, Task_Analysis_Trial = DataTask,
-    PercentCorrect = DataPercent, TPC = DataPercent, Accuracy = DataPercent, PERCENT_CORRECT = DataPercent, Percent_Correct_Trial = DataPercent,
-    RatingScale = DataRating, TRRT = DataRating, RateScale = DataRating, RATING_SCALE = DataRating, Rating_Scale_Trial = DataRating,
+    // Readable names of the trial kinds used across the app; each shares its kind's code.
+    Score = Data,
+    Frequency = DataFrequency,
+    TimeSampling = DataSampling,
+    PercentIndependent = DataPrompt,
+    Rate = DataFrequency2,
+    Duration = DataDuration,
+    TaskAnalysis = DataTask,
+    PercentCorrect = DataPercent,
+    RatingScale = DataRating,
     GraphCombined = DataCombined,
     LearningVideo = Video,
 }

@@ -68,31 +68,31 @@ namespace CyriLio.Managers
                 // uploads a request with no values, still saves the summary and deletes nothing.
                 switch (datum.Type)
                 {
-                    case LearnItemType.SCORE:
+                    case LearnItemType.Score:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<ScoreTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.DURATION:
+                    case LearnItemType.Duration:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<DurationTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.RATE:
+                    case LearnItemType.Rate:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<RateTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.FREQUENCY:
+                    case LearnItemType.Frequency:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<FrequencyTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.PERCENT_CORRECT:
+                    case LearnItemType.PercentCorrect:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<PercentCorrectTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.PERCENT_INDEPENDENT:
+                    case LearnItemType.PercentIndependent:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<PercentIndependentTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.RATING_SCALE:
+                    case LearnItemType.RatingScale:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<RatingScaleTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.TIME_SAMPLING:
+                    case LearnItemType.TimeSampling:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<TimeSamplingTrialModel>(sessionId, itemId));
                         break;
-                    case LearnItemType.TASK_ANALYSIS:
+                    case LearnItemType.TaskAnalysis:
                         trials.Add(datum.Type, await GetTrialsAndCreateIfEmpty<TaskAnalysisTrialModel>(sessionId, itemId));
                         break;
                 }
@@ -126,7 +126,7 @@ namespace CyriLio.Managers
         /// <summary>
         /// Never returns an empty list. With no stored trials it returns one placeholder holding
         /// only the item and session ids, so the item is still graphed and uploaded. For
-        /// PERCENT_CORRECT that placeholder has no IsPositive, which gives one null value and a
+        /// PercentCorrect that placeholder has no IsPositive, which gives one null value and a
         /// graph value of 0 out of 1, i.e. 0.00.
         /// </summary>
         public async Task<IEnumerable<SessionTrialBaseModel>> GetTrialsAndCreateIfEmpty<T>(int sessionId, int itemId) where T : SessionTrialBaseModel, new()
@@ -187,7 +187,7 @@ namespace CyriLio.Managers
 
             // Only multi-valued requests feed this, and only prompt entries with an id below -1.
             // An id of -2 is named "NR", -3 is named "ERR", and any lower id gets an empty name.
-            // SCORE puts its prompt data on the request itself, not on MultiValues, so it never
+            // Score puts its prompt data on the request itself, not on MultiValues, so it never
             // reaches here.
             SessionDataPutRequest request = new SessionDataPutRequest
             {
@@ -225,32 +225,32 @@ namespace CyriLio.Managers
         private async Task<SessionItemSetValuePutRequest> AddTypeSpecificValues(LearnItemType type, IEnumerable<SessionTrialBaseModel> trials, 
             SessionBundleLoadItems_DatumModel datum, SessionItemSetValuePutRequest request)
         {
-            // The prompt-data value sent for each selected prompt in PERCENT_INDEPENDENT.
+            // The prompt-data value sent for each selected prompt in PercentIndependent.
             int selected = 1;
 
             if (trials.Any())
             {
                 switch (type)
                 {
-                    case LearnItemType.DURATION:
+                    case LearnItemType.Duration:
                         var durTrial = trials.First() as DurationTrialModel;
                         // Duration is the summed whole seconds of this user's timers for the item,
                         // not a field of the trial.
                         request.Duration = await GetTrialDuration(request.SessionId.Value, request.ItemId);
                         break;
 
-                    case LearnItemType.RATE:
+                    case LearnItemType.Rate:
                         var rateTrial = trials.First() as RateTrialModel;
                         request.Duration = await GetTrialDuration(request.SessionId.Value, request.ItemId);
                         request.Value = rateTrial.Score;
                         break;
 
-                    case LearnItemType.FREQUENCY:
+                    case LearnItemType.Frequency:
                         var freqTrial = trials.First() as FrequencyTrialModel;
                         request.Value = freqTrial.Score;
                         break;
 
-                    case LearnItemType.SCORE:
+                    case LearnItemType.Score:
                         var scoreTrial = trials.First() as ScoreTrialModel;
                         request.Value = scoreTrial.ScoreValue;
                         // Negative prompts are sent with value 0 and positive ones with value 1,
@@ -270,7 +270,7 @@ namespace CyriLio.Managers
                         request.DataAdditional = dataTrialScore0.Concat(dataTrialScore1).ToList();
                         break;
 
-                    case LearnItemType.PERCENT_CORRECT:
+                    case LearnItemType.PercentCorrect:
                         var pctCorrect = trials.Cast<PercentCorrectTrialModel>();
                         request.IsMultiValued = true;
                         request.Trials = pctCorrect.Count();
@@ -309,7 +309,7 @@ namespace CyriLio.Managers
                         request.MultiValues = pctTrialQuery;
                         break;
 
-                    case LearnItemType.PERCENT_INDEPENDENT:
+                    case LearnItemType.PercentIndependent:
                         var pctIndependent = trials.Cast<PercentIndependentTrialModel>();
                         request.IsMultiValued = true;
                         request.Trials = pctIndependent.Count();
@@ -342,12 +342,12 @@ namespace CyriLio.Managers
                         request.MultiValues = pctIndependentMuilVals;
                         break;
 
-                    case LearnItemType.RATING_SCALE:
+                    case LearnItemType.RatingScale:
                         var rs  = trials.First() as RatingScaleTrialModel;
                         request.Value = rs.Rating;
                         break;
 
-                    case LearnItemType.TIME_SAMPLING:
+                    case LearnItemType.TimeSampling:
                         var tsts = trials.Cast<TimeSamplingTrialModel>();
                         request.Duration = await GetTrialDuration(request.SessionId.Value, request.ItemId);
                         request.IsMultiValued = true;
@@ -368,18 +368,18 @@ namespace CyriLio.Managers
                             
                         break;
 
-                    case LearnItemType.TASK_ANALYSIS:
+                    case LearnItemType.TaskAnalysis:
                         var tastrials = trials.Cast<TaskAnalysisTrialModel>();
                         request.IsMultiValued = true;
                         request.Trials = tastrials.Count();
 
-                        // The prompt-data value sent for each selected prompt in TASK_ANALYSIS.
+                        // The prompt-data value sent for each selected prompt in TaskAnalysis.
                         int demoValue = 1;
 
                         var taskMultiVals = new List<SetItemMultiValue>();
                         foreach (var tat in tastrials)
                         {
-                            // Uses the same 1/0 rule as PERCENT_INDEPENDENT, based on
+                            // Uses the same 1/0 rule as PercentIndependent, based on
                             // datum.PromptsMinus. Active follows IsCurrentFocus, and Item is the
                             // step's Id, which SaveGraphDataPoint matches against the current
                             // criterion's task.
@@ -427,7 +427,7 @@ namespace CyriLio.Managers
             {
                 // Share of entries with a value above 0, as a percentage over all entries with
                 // nulls included. 3 of 4 gives 75.00; 1 of 3 gives 33.33.
-                case LearnItemType.PERCENT_CORRECT:
+                case LearnItemType.PercentCorrect:
                     totalTrialCount = sessionItemSetValuePutRequest.MultiValues?.Count() ?? 0;
                     if (totalTrialCount > 0)
                     {
@@ -436,7 +436,7 @@ namespace CyriLio.Managers
                     }
                     break;
 
-                case LearnItemType.PERCENT_INDEPENDENT:
+                case LearnItemType.PercentIndependent:
                     totalTrialCount = sessionItemSetValuePutRequest.MultiValues?.Count() ?? 0;
                     if (totalTrialCount > 0)
                     {
@@ -445,7 +445,7 @@ namespace CyriLio.Managers
                     }
                     break;
 
-                case LearnItemType.TASK_ANALYSIS:
+                case LearnItemType.TaskAnalysis:
                     if (sessionItemSetValuePutRequest.MultiValues != null)
                     {
                         // ChainingMethod 0 uses the plain percentage; any other method first looks
@@ -499,7 +499,7 @@ namespace CyriLio.Managers
                     }
                     break;
 
-                case LearnItemType.TIME_SAMPLING:
+                case LearnItemType.TimeSampling:
                     if (sessionItemSetValuePutRequest.MultiValues?.Count() > 0)
                     {
                         // Counts only entries equal to 1 over the answered entries. Unanswered
@@ -513,7 +513,7 @@ namespace CyriLio.Managers
 
                     break;
 
-                case LearnItemType.RATE:
+                case LearnItemType.Rate:
                     if (sessionItemSetValuePutRequest.Value != null && sessionItemSetValuePutRequest.Duration != null)
                     {
                         decimal num2 = sessionItemSetValuePutRequest.Duration.Value;
@@ -529,7 +529,7 @@ namespace CyriLio.Managers
 
                     break;
 
-                case LearnItemType.DURATION:
+                case LearnItemType.Duration:
                     if (sessionItemSetValuePutRequest.Duration != null)
                     {
                         // Seconds come from GetTrialDuration as a whole number, so rounding leaves
@@ -540,9 +540,9 @@ namespace CyriLio.Managers
 
                     break;
 
-                case LearnItemType.FREQUENCY:
-                case LearnItemType.RATING_SCALE:
-                case LearnItemType.SCORE:
+                case LearnItemType.Frequency:
+                case LearnItemType.RatingScale:
+                case LearnItemType.Score:
                     if (sessionItemSetValuePutRequest.Value != null)
                     {
                         value = Math.Round(sessionItemSetValuePutRequest.Value.Value, 2);
@@ -573,31 +573,31 @@ namespace CyriLio.Managers
         {
             switch (type)
             {
-                case LearnItemType.SCORE:
+                case LearnItemType.Score:
                     return await GetBranchTrialData<ScoreTrialModel>(sessionId, itemId);
 
-                case LearnItemType.DURATION:
+                case LearnItemType.Duration:
                     return await GetBranchTrialData<DurationTrialModel>(sessionId, itemId);
 
-                case LearnItemType.RATE:
+                case LearnItemType.Rate:
                     return await GetBranchTrialData<RateTrialModel>(sessionId, itemId);
 
-                case LearnItemType.FREQUENCY:
+                case LearnItemType.Frequency:
                     return await GetBranchTrialData<FrequencyTrialModel>(sessionId, itemId);
 
-                case LearnItemType.PERCENT_CORRECT:
+                case LearnItemType.PercentCorrect:
                     return await GetBranchTrialData<PercentCorrectTrialModel>(sessionId, itemId);
 
-                case LearnItemType.PERCENT_INDEPENDENT:
+                case LearnItemType.PercentIndependent:
                     return await GetBranchTrialData<PercentIndependentTrialModel>(sessionId, itemId);
 
-                case LearnItemType.RATING_SCALE:
+                case LearnItemType.RatingScale:
                     return await GetBranchTrialData<RatingScaleTrialModel>(sessionId, itemId);
 
-                case LearnItemType.TIME_SAMPLING:
+                case LearnItemType.TimeSampling:
                     return await GetBranchTrialData<TimeSamplingTrialModel>(sessionId, itemId);
 
-                case LearnItemType.TASK_ANALYSIS:
+                case LearnItemType.TaskAnalysis:
                     return await GetBranchTrialData<TaskAnalysisTrialModel>(sessionId, itemId);
             }
 
@@ -609,38 +609,38 @@ namespace CyriLio.Managers
         {
             switch (type)
             {
-                case LearnItemType.SCORE:
+                case LearnItemType.Score:
                     await Graph<ScoreTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.DURATION:
+                case LearnItemType.Duration:
                     await Graph<DurationTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.RATE:
+                case LearnItemType.Rate:
                     await Graph<RateTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.FREQUENCY:
+                case LearnItemType.Frequency:
                     await Graph<FrequencyTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.PERCENT_CORRECT:
+                case LearnItemType.PercentCorrect:
                     await Graph<PercentCorrectTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.PERCENT_INDEPENDENT:
+                case LearnItemType.PercentIndependent:
                     await Graph<PercentIndependentTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.RATING_SCALE:
+                case LearnItemType.RatingScale:
                     await Graph<RatingScaleTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.TIME_SAMPLING:
+                case LearnItemType.TimeSampling:
                     await Graph<TimeSamplingTrialModel>(sessionId, itemId);
                     break;
-                case LearnItemType.TASK_ANALYSIS:
+                case LearnItemType.TaskAnalysis:
                     await Graph<TaskAnalysisTrialModel>(sessionId, itemId);
                     break;
             }
         }
 
         /// <summary>
-        /// SCORE, FREQUENCY, DURATION and RATING_SCALE always qualify. RATE qualifies only when
+        /// Score, Frequency, Duration and RatingScale always qualify. Rate qualifies only when
         /// this user has at least one timer row for the item. Every other type returns false.
         /// </summary>
         public async Task<bool> CanBeGraphedWithNoData(LearnItemType learnType, int sessionId, int itemId)
@@ -648,13 +648,13 @@ namespace CyriLio.Managers
             bool bResult = false;
             switch (learnType)
             {
-                case LearnItemType.SCORE:
-                case LearnItemType.FREQUENCY:
-                case LearnItemType.DURATION:
-                case LearnItemType.RATING_SCALE:
+                case LearnItemType.Score:
+                case LearnItemType.Frequency:
+                case LearnItemType.Duration:
+                case LearnItemType.RatingScale:
                     bResult = true;
                     break;
-                case LearnItemType.RATE:
+                case LearnItemType.Rate:
                     var userId = _userManager.CurrentUser.Id;
                     var times = await _databaseProxy.WhereAsync<TrialTimerModel>(t => 
                         t.SessionId == sessionId && 
@@ -754,39 +754,39 @@ namespace CyriLio.Managers
             var userId = _userManager.CurrentUser.Id;
             switch (type)
             {
-                case LearnItemType.SCORE:
+                case LearnItemType.Score:
                     await _databaseProxy.DeleteWhereAsync<ScoreTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.DURATION:
+                case LearnItemType.Duration:
                     await _databaseProxy.DeleteWhereAsync<DurationTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.RATE:
+                case LearnItemType.Rate:
                     await _databaseProxy.DeleteWhereAsync<RateTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.FREQUENCY:
+                case LearnItemType.Frequency:
                     await _databaseProxy.DeleteWhereAsync<FrequencyTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.PERCENT_CORRECT:
+                case LearnItemType.PercentCorrect:
                     await _databaseProxy.DeleteWhereAsync<PercentCorrectTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.PERCENT_INDEPENDENT:
+                case LearnItemType.PercentIndependent:
                     await _databaseProxy.DeleteWhereAsync<PercentIndependentTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.RATING_SCALE:
+                case LearnItemType.RatingScale:
                     await _databaseProxy.DeleteWhereAsync<RatingScaleTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.TIME_SAMPLING:
+                case LearnItemType.TimeSampling:
                     await _databaseProxy.DeleteWhereAsync<TimeSamplingTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;
-                case LearnItemType.TASK_ANALYSIS:
+                case LearnItemType.TaskAnalysis:
                     await _databaseProxy.DeleteWhereAsync<TaskAnalysisTrialModel>(
                         t => t.SessionId == sessionId && t.BundleItemId == itemId && t.UserId == userId);
                     break;

@@ -51,8 +51,8 @@ namespace CyriLio.Managers
                         return perTimeScore.ToString("f2") + " : " + trial?.Score.ToString() + " / " + duration.ToString(@"hh\:mm\:ss");
                     }
                 
-                // Accuracy
-                case LearnItemType.Accuracy:
+                // Percent correct
+                case LearnItemType.PercentCorrect:
                     {
                         var trials = await _databaseProxy.WhereAsync<PercentCorrectTrialModel>(t =>
                                 t.SessionId == sessionId && t.BundleItemId == bundle.Id);
@@ -156,8 +156,8 @@ namespace CyriLio.Managers
                         return $"{percent * 100:0.00}%";
                     }
                 
-                // Interval   
-                case LearnItemType.Interval:
+                // Percent independent
+                case LearnItemType.PercentIndependent:
                     {
                         var trials= await _databaseProxy.WhereAsync<PercentIndependentTrialModel>(t =>
                                 t.SessionId == sessionId && t.BundleItemId == bundle.Id);

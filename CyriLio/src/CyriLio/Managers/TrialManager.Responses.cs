@@ -53,7 +53,7 @@ namespace CyriLio.Managers
 
             switch (vm.TrialType)
             {
-                case LearnItemType.TRS:
+                case LearnItemType.Score:
                     var scoreVm = (ScoreTrialViewModel) vm;
                     var score = await _databaseProxy.FirstOrDefaultAsync<ScoreTrialModel>(i =>
                         i.SessionId == vm.SessionId && i.BundleItemId == vm.BundleItemId && i.UserId == userId) ?? new ScoreTrialModel
@@ -80,7 +80,7 @@ namespace CyriLio.Managers
                     await _databaseProxy.SaveAsync(score);
                     break;
 
-                case LearnItemType.TRRA:
+                case LearnItemType.Rate:
                     var rateVm = (RateTrialViewModel) vm;
                     var rate = (await _databaseProxy.WhereAsync<RateTrialModel>(i => i.SessionId == vm.SessionId &&
                         i.BundleItemId == vm.BundleItemId && i.UserId == userId))?.FirstOrDefault() ?? new RateTrialModel
@@ -93,7 +93,7 @@ namespace CyriLio.Managers
                     await _databaseProxy.SaveAsync(rate);
                     break;
 
-                case LearnItemType.TRF5:
+                case LearnItemType.Frequency:
                     var freqVm = (FrequencyTrialViewModel) vm;
                     var dto = (await _databaseProxy.WhereAsync<FrequencyTrialModel>(i => i.SessionId == vm.SessionId &&
                         i.BundleItemId == vm.BundleItemId && i.UserId == userId))?.FirstOrDefault();
@@ -107,7 +107,7 @@ namespace CyriLio.Managers
                     await _databaseProxy.SaveAsync(frequency);
                     break;
                 
-                case LearnItemType.TRRT:
+                case LearnItemType.RatingScale:
                     var ratingVm = (RateScaleTrialViewModel) vm;
                     var rating = (await _databaseProxy.WhereAsync<RatingScaleTrialModel>(i => i.SessionId == vm.SessionId &&
                         i.BundleItemId == vm.BundleItemId && i.UserId == userId))?.FirstOrDefault() ?? new RatingScaleTrialModel
@@ -130,7 +130,7 @@ namespace CyriLio.Managers
 
                     break;
                 
-                case LearnItemType.TRD:
+                case LearnItemType.Duration:
                     // The cast only checks that the view model has the expected type. No values
                     // are copied from it, so this case only makes sure a row exists for the item.
                     _ = (DurationTrialViewModel) vm;
@@ -145,7 +145,7 @@ namespace CyriLio.Managers
                     await _databaseProxy.SaveAsync(duration);
                     break;
 
-                case LearnItemType.TPC:
+                case LearnItemType.PercentCorrect:
                     var percentVm = (PercentCorrectTrialViewModel) vm;
                     // Percent correct stores one row per trial number, so the current trial's row
                     // is looked up, or created if it does not exist.
@@ -178,7 +178,7 @@ namespace CyriLio.Managers
 
                     break;
                 
-                case LearnItemType.TTA:
+                case LearnItemType.TaskAnalysis:
                     var taskAnalysisVm = (TaskAnalysisTrialViewModel) vm;
                     var taskanalysis = (await _databaseProxy.WhereAsync<TaskAnalysisTrialModel>(i => i.SessionId == vm.SessionId &&
                             i.BundleItemId == vm.BundleItemId && i.UserId == userId &&
@@ -212,7 +212,7 @@ namespace CyriLio.Managers
 
                     break;
                 
-                case LearnItemType.TPI:
+                case LearnItemType.PercentIndependent:
                     var percentIndVm = (PercentIndependentTrialViewModel) vm;
                     var percentind = (await _databaseProxy.WhereAsync<PercentIndependentTrialModel>(i => i.SessionId == vm.SessionId &&
                         i.BundleItemId == vm.BundleItemId && i.UserId == userId && i.TrialIndex == percentIndVm.CurrentTrial))?.FirstOrDefault() ?? new PercentIndependentTrialModel
@@ -239,7 +239,7 @@ namespace CyriLio.Managers
 
                     break;
                 
-                case LearnItemType.TTS:
+                case LearnItemType.TimeSampling:
                     var timeSamplingVm = (TimeSamplingTrialViewModel) vm;
                     var timeSampling = await _databaseProxy.FirstOrDefaultAsync<TimeSamplingTrialModel>(i => i.SessionId == vm.SessionId &&
                             i.BundleItemId == vm.BundleItemId && i.UserId == userId && i.TrialNumber == timeSamplingVm.CurrentTrialNumber) ?? new TimeSamplingTrialModel

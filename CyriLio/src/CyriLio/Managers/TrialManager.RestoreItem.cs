@@ -63,7 +63,7 @@ namespace CyriLio.Managers
 
                 switch (vm.LearnType)
                 {
-                    case LearnItemType.Scoring:
+                    case LearnItemType.Score:
                         var existingScoreTrial = await _databaseProxy.FirstOrDefaultAsync<ScoreTrialModel>(
                             i => i.SessionId == vm.SessionId
                             && i.BundleItemId == vm.BundleItemId
@@ -99,7 +99,7 @@ namespace CyriLio.Managers
                         scoreVm.ScoreTrialPrompts = new ObservableCollection<TrialPrompt>(promptsList);
                         break;
 
-                    case LearnItemType.RateTrial:
+                    case LearnItemType.Rate:
                         var rateTrial = await _databaseProxy.FirstOrDefaultAsync<RateTrialModel>(
                             i => i.SessionId == vm.SessionId
                             && i.BundleItemId == vm.BundleItemId

@@ -171,7 +171,7 @@ namespace CyriLio.ViewModels
 
             switch (bundleItem.Type)
             {
-                case Api.Client.Enums.LearnItemType.Rate_Trial:
+                case Api.Client.Enums.LearnItemType.Rate:
 
                     // Only the first record's score is used. With no record, the score counts as
                     // 0.
@@ -195,14 +195,14 @@ namespace CyriLio.ViewModels
                     var rateValue = (decimal)(rate?.Score ?? 0) * (60 / (decimal)total);
                     value = $"{rateValue:f2}";
                     break;
-                case Api.Client.Enums.LearnItemType.Score_Trial:
+                case Api.Client.Enums.LearnItemType.Score:
                     // Score, frequency and rating show only the first record's value, or "0" with
                     // no records.
                     value = branchTrialData.Any()
                         ? ((ScoreTrialModel)branchTrialData.FirstOrDefault())?.ScoreValue.ToString()
                         : "0";
                     break;
-                case Api.Client.Enums.LearnItemType.Duration_Trial:
+                case Api.Client.Enums.LearnItemType.Duration:
 
                     if (!branchTrialData.Any())
                     {
@@ -215,12 +215,12 @@ namespace CyriLio.ViewModels
                     var time = TimeSpan.FromSeconds(await _graphingManager.GetTrialDuration(_sessionId, bundleItem.Id));
                     value = time.ToString(@"h\:mm\:ss");
                     break;
-                case Api.Client.Enums.LearnItemType.Frequency_Trial:
+                case Api.Client.Enums.LearnItemType.Frequency:
                     value = branchTrialData.Any()
                         ? ((FrequencyTrialModel)branchTrialData.FirstOrDefault())?.Score.ToString()
                         : "0";
                     break;
-                case Api.Client.Enums.LearnItemType.Percent_Correct_Trial:
+                case Api.Client.Enums.LearnItemType.PercentCorrect:
                     // A null or zero Trials count shows Resource.NoMax as the maximum. For
                     // example, 3 records and Trials 10 show "3 / 10".
                     var correctMaxTrial = bundleItem.Trials != null && bundleItem.Trials != 0 ? bundleItem.Trials.ToString() : Resource.NoMax;
@@ -236,7 +236,7 @@ namespace CyriLio.ViewModels
                         value = $"0 / {correctMaxTrial}";
                     }
                     break;
-                case Api.Client.Enums.LearnItemType.Percent_Independent_Trial:
+                case Api.Client.Enums.LearnItemType.PercentIndependent:
                     var indMaxTrial = bundleItem.Trials != null && bundleItem.Trials != 0 ? bundleItem.Trials.ToString() : Resource.NoMax;
 
                     if (branchTrialData.Any())
@@ -250,12 +250,12 @@ namespace CyriLio.ViewModels
                         value = $"0 / {indMaxTrial}";
                     }
                     break;
-                case Api.Client.Enums.LearnItemType.Rating_Scale_Trial:
+                case Api.Client.Enums.LearnItemType.RatingScale:
                     value = branchTrialData.Any()
                         ? ((RatingScaleTrialModel)branchTrialData.FirstOrDefault())?.Rating?.ToString()
                         : "0";
                     break;
-                case Api.Client.Enums.LearnItemType.Time_Sampling_Trial:
+                case Api.Client.Enums.LearnItemType.TimeSampling:
                     // Unlike the percent types, a missing Trials count shows here as 0, not NoMax.
                     var timeSamplingMax = bundleItem.Trials ?? 0;
 
@@ -270,7 +270,7 @@ namespace CyriLio.ViewModels
                     }
 
                     break;
-                case Api.Client.Enums.LearnItemType.Task_Analysis_Trial:
+                case Api.Client.Enums.LearnItemType.TaskAnalysis:
                     var promptNames = await _trialManager.GetTaskAnalysisTrialNames(_sessionId, bundleItem.Id);
                     // If no prompt names come back, the maximum is null and prints as empty, so
                     // the value reads like "4 / ".

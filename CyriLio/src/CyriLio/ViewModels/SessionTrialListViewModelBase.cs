@@ -52,7 +52,7 @@ namespace CyriLio.ViewModels
 		/// </summary>
 		protected readonly Dictionary<LearnItemType, Type> _learnTypeVmDictionary = new Dictionary<LearnItemType, Type>
 		{
-			{ LearnItemType.RateScale, typeof(RateScaleTrialViewModel) },
+			{ LearnItemType.RatingScale, typeof(RateScaleTrialViewModel) },
 			{ LearnItemType.Duration, typeof(DurationTrialViewModel) },
 			{ LearnItemType.Score, typeof(ScoreTrialViewModel) },
 			{ LearnItemType.Rate, typeof(RateTrialViewModel) },
