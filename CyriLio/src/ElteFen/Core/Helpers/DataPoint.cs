@@ -1,7 +1,7 @@
 namespace ElteFen.Core.Helpers;
 
 /// <summary>A (key or count, value) data point.</summary>
-public class n<TKey, TValue>
+public class DataPoint<TKey, TValue>
 {
     public TKey KeyCount { get; set; }
 
