@@ -14,6 +14,7 @@ using ElteFen.Core.Models.SessionTrialItems;
 using Bramenex.Api.Client.Enums;
 using Bramenex.Api.Client.Proxies;
 using Bramenex.Api.Client.Responses;
+using CyriLio.Models.Trials;
 
 namespace CyriLio.Managers
 {
@@ -194,17 +195,17 @@ namespace CyriLio.Managers
                 AdditionalData = values
                     .Where(v => v.SessionId.HasValue && (v.MultiValues?.Any() ?? false))
                     .SelectMany(v => v.MultiValues, (v, mv) => new { v, mv })
-                    .Where(a => a.mv.DataAdditional?.Any() ?? false)
-                    .SelectMany(a => a.mv.DataAdditional, (a, da) => new { a, da })
-                    .Where(a => a.da.Id < -1)
-                    .Select(a => new SessionItemSetAdditionalDataPutRequest
+                    .Where(pair => pair.mv.DataAdditional?.Any() ?? false)
+                    .SelectMany(pair => pair.mv.DataAdditional, (pair, da) => new { pair, da })
+                    .Where(entry => entry.da.Id < -1)
+                    .Select(entry => new SessionItemSetAdditionalDataPutRequest
                     {
-                        CurrentUser = a.a.v.CurrentUser,
-                        DataId = a.a.v.DataId,
+                        CurrentUser = entry.pair.v.CurrentUser,
+                        DataId = entry.pair.v.DataId,
                         FromSession = true,
-                        ItemId = a.a.v.ItemId,
-                        Name = a.da.Id == -2 ? "NR" : (a.da.Id == -3 ? "ERR" : string.Empty),
-                        SessionId = a.a.v.SessionId.Value
+                        ItemId = entry.pair.v.ItemId,
+                        Name = entry.da.Id == TrialPrompt.NrPromptingItem.Id ? "NR" : (entry.da.Id == TrialPrompt.ErrPromptingItem.Id ? "ERR" : string.Empty),
+                        SessionId = entry.pair.v.SessionId.Value
                     }).ToList(),
                 Times = new List<SessionAddTimePostRequest>(),
                 Values = values
@@ -255,19 +256,19 @@ namespace CyriLio.Managers
                         request.Value = scoreTrial.ScoreValue;
                         // Negative prompts are sent with value 0 and positive ones with value 1,
                         // both keyed by the trial's BundleItemId.
-                        var dataTrialScore0 = (scoreTrial.NegativePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
+                        var negativePromptData = (scoreTrial.NegativePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
                         {
                             DataValueId = scoreTrial.BundleItemId,
                             Id = id,
                             Value = 0
                         });
-                        var dataTrialScore1 = (scoreTrial.PositivePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
+                        var positivePromptData = (scoreTrial.PositivePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
                         {
                             DataValueId = scoreTrial.BundleItemId,
                             Id = id,
                             Value = 1
                         });
-                        request.DataAdditional = dataTrialScore0.Concat(dataTrialScore1).ToList();
+                        request.DataAdditional = negativePromptData.Concat(positivePromptData).ToList();
                         break;
 
                     case LearnItemType.PercentCorrect:
@@ -275,38 +276,38 @@ namespace CyriLio.Managers
                         request.IsMultiValued = true;
                         request.Trials = pctCorrect.Count();
 
-                        int pctItenNum = 0;
+                        int pctItemNum = 0;
 
-                        var pctTrialQuery = new List<SetItemMultiValue>();
+                        var pctCorrectMultiVals = new List<SetItemMultiValue>();
                         foreach (var pct in pctCorrect)
                         {
-                            var data0 = (pct.NegativePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
+                            var trialNegativeData = (pct.NegativePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
                             {
                                 DataValueId = pct.BundleItemId,
                                 Id = id,
                                 Value = 0
                             });
-                            var data1 = (pct.PositivePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
+                            var trialPositiveData = (pct.PositivePromptIds ?? Enumerable.Empty<int>()).Select(id => new SetAdditionalData
                             {
                                 DataValueId = pct.BundleItemId,
                                 Id = id,
                                 Value = 1
                             });
-                            var data = data0.Concat(data1);
+                            var data = trialNegativeData.Concat(trialPositiveData);
 
                             // Item is a running 0-based position, not a trial id. Value stays null
                             // when IsPositive was never set, and SaveGraphDataPoint counts such a
                             // trial in the denominator only.
-                            pctTrialQuery.Add(new SetItemMultiValue
+                            pctCorrectMultiVals.Add(new SetItemMultiValue
                             {
                                 Active = true,
                                 DataAdditional = data.ToList(),
-                                Item = pctItenNum++,
+                                Item = pctItemNum++,
                                 Name = pct.TrialIndex.ToString(),
                                 Value = pct.IsPositive != null ? (pct.IsPositive.Value ? 1 : 0) : (decimal?)null
                             });
                         }
-                        request.MultiValues = pctTrialQuery;
+                        request.MultiValues = pctCorrectMultiVals;
                         break;
 
                     case LearnItemType.PercentIndependent:
@@ -314,7 +315,7 @@ namespace CyriLio.Managers
                         request.IsMultiValued = true;
                         request.Trials = pctIndependent.Count();
 
-                        var pctIndependentMuilVals = new List<SetItemMultiValue>();
+                        var pctIndependentMultiVals = new List<SetItemMultiValue>();
                         foreach (var pctInd in pctIndependent)
                         {
                             // Value is 1 when SelectedPromptId is -1, or when a prompt above 0 was
@@ -322,7 +323,7 @@ namespace CyriLio.Managers
                             // example, prompt 5 with PromptsMinus set gives 0 but still sends
                             // prompt 5 with value 1 as prompt data. An id of 0 or below sends no
                             // prompt data. Item is the trial's Id.
-                            pctIndependentMuilVals.Add(new SetItemMultiValue
+                            pctIndependentMultiVals.Add(new SetItemMultiValue
                             {
                                 Active = true,
                                 DataAdditional = pctInd.SelectedPromptId > 0 ? new List<SetAdditionalData>()
@@ -336,19 +337,19 @@ namespace CyriLio.Managers
                                 } : null,
                                 Item = pctInd.Id,
                                 Name = pctInd.TrialIndex.ToString(),
-                                Value = (pctInd.SelectedPromptId == -1 || (!datum.PromptsMinus && pctInd.SelectedPromptId > 0)) ? 1 : 0,
+                                Value = (pctInd.SelectedPromptId == TrialPrompt.IndPromptingItem.Id || (!datum.PromptsMinus && pctInd.SelectedPromptId > 0)) ? 1 : 0,
                             });
                         }
-                        request.MultiValues = pctIndependentMuilVals;
+                        request.MultiValues = pctIndependentMultiVals;
                         break;
 
                     case LearnItemType.RatingScale:
-                        var rs  = trials.First() as RatingScaleTrialModel;
-                        request.Value = rs.Rating;
+                        var ratingTrial = trials.First() as RatingScaleTrialModel;
+                        request.Value = ratingTrial.Rating;
                         break;
 
                     case LearnItemType.TimeSampling:
-                        var tsts = trials.Cast<TimeSamplingTrialModel>();
+                        var timeSamplingTrials = trials.Cast<TimeSamplingTrialModel>();
                         request.Duration = await GetTrialDuration(request.SessionId.Value, request.ItemId);
                         request.IsMultiValued = true;
 
@@ -356,7 +357,7 @@ namespace CyriLio.Managers
                         // counted in Trials below. With 10 trials, 8 answered and 6 correct,
                         // Trials is 10 and the graph value is 6 / 8 = 75.00. The query is deferred
                         // and re-runs each time MultiValues is enumerated.
-                        request.MultiValues = tsts.Where(t => t.IsCorrect != null).Select(t => new SetItemMultiValue
+                        request.MultiValues = timeSamplingTrials.Where(t => t.IsCorrect != null).Select(t => new SetItemMultiValue
                         {
                             Active = true,
                             Item = request.ItemId,
@@ -364,20 +365,20 @@ namespace CyriLio.Managers
                             Value = t.IsCorrect != null ? (t.IsCorrect.Value ? 1 : 0) : (decimal?)null
                         });
 
-                        request.Trials = tsts.Count();
+                        request.Trials = timeSamplingTrials.Count();
                             
                         break;
 
                     case LearnItemType.TaskAnalysis:
-                        var tastrials = trials.Cast<TaskAnalysisTrialModel>();
+                        var taskTrials = trials.Cast<TaskAnalysisTrialModel>();
                         request.IsMultiValued = true;
-                        request.Trials = tastrials.Count();
+                        request.Trials = taskTrials.Count();
 
                         // The prompt-data value sent for each selected prompt in TaskAnalysis.
-                        int demoValue = 1;
+                        int selectedPromptValue = 1;
 
                         var taskMultiVals = new List<SetItemMultiValue>();
-                        foreach (var tat in tastrials)
+                        foreach (var taskTrial in taskTrials)
                         {
                             // Uses the same 1/0 rule as PercentIndependent, based on
                             // datum.PromptsMinus. Active follows IsCurrentFocus, and Item is the
@@ -385,21 +386,21 @@ namespace CyriLio.Managers
                             // criterion's task.
                             taskMultiVals.Add(new SetItemMultiValue
                             {
-                                Active = tat.IsCurrentFocus,
-                                DataAdditional = tat.SelectedPromptId > 0 ? new List<SetAdditionalData>
+                                Active = taskTrial.IsCurrentFocus,
+                                DataAdditional = taskTrial.SelectedPromptId > 0 ? new List<SetAdditionalData>
                                 {
                                     new SetAdditionalData
                                     {
-                                        DataValueId = tat.Id,
-                                        Id = tat.SelectedPromptId,
-                                        Value = demoValue
+                                        DataValueId = taskTrial.Id,
+                                        Id = taskTrial.SelectedPromptId,
+                                        Value = selectedPromptValue
                                     }
                                 } : null,
-                                Item = tat.Id,
-                                Name = tat.Title,
-                                TrialIndex = tat.TrialIndex,
-                                Value = (tat.SelectedPromptId == -1 || (!datum.PromptsMinus && tat.SelectedPromptId > 0)) ? 1 : 0,
-                            }); ;
+                                Item = taskTrial.Id,
+                                Name = taskTrial.Title,
+                                TrialIndex = taskTrial.TrialIndex,
+                                Value = (taskTrial.SelectedPromptId == TrialPrompt.IndPromptingItem.Id || (!datum.PromptsMinus && taskTrial.SelectedPromptId > 0)) ? 1 : 0,
+                            });
                         }
                         request.MultiValues = taskMultiVals;
                         break;
@@ -417,9 +418,9 @@ namespace CyriLio.Managers
         private async Task SaveGraphDataPoint(BundleItemModel bundleItem,
             SessionItemSetValuePutRequest sessionItemSetValuePutRequest, ContactModel currentUser)
         {
-            int demoScale = 100;
+            int percentScale = 100;
             decimal value = default(decimal);
-            int num = 0;
+            int positiveCount = 0;
             int totalTrialCount = 0;
             decimal seconds = default;
 
@@ -431,8 +432,8 @@ namespace CyriLio.Managers
                     totalTrialCount = sessionItemSetValuePutRequest.MultiValues?.Count() ?? 0;
                     if (totalTrialCount > 0)
                     {
-                        num = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
-                        value = Math.Round(((decimal)num / (decimal)totalTrialCount) * 100, 2);
+                        positiveCount = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
+                        value = Math.Round(((decimal)positiveCount / totalTrialCount) * 100, 2);
                     }
                     break;
 
@@ -440,8 +441,8 @@ namespace CyriLio.Managers
                     totalTrialCount = sessionItemSetValuePutRequest.MultiValues?.Count() ?? 0;
                     if (totalTrialCount > 0)
                     {
-                        num = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
-                        value = Math.Round(((decimal)num / (decimal)totalTrialCount) * 100, 2);
+                        positiveCount = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
+                        value = Math.Round(((decimal)positiveCount / totalTrialCount) * 100, 2);
                     }
                     break;
 
@@ -455,8 +456,8 @@ namespace CyriLio.Managers
                             totalTrialCount = sessionItemSetValuePutRequest.MultiValues?.Count() ?? 0;
                             if (totalTrialCount > 0)
                             {
-                                num = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
-                                value = Math.Round(((decimal)num / (decimal)totalTrialCount) * 100, 2);
+                                positiveCount = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
+                                value = Math.Round(((decimal)positiveCount / totalTrialCount) * 100, 2);
                             }
                         }
                         else
@@ -481,7 +482,7 @@ namespace CyriLio.Managers
                                     var chainTrial = sessionItemSetValuePutRequest.MultiValues?.FirstOrDefault(m => m.Item == chainItemToCheck.Id);
                                     if(chainTrial != null)
                                     {
-                                        value = (chainTrial.Value * demoScale).Value;
+                                        value = (chainTrial.Value * percentScale).Value;
 
                                     }
                                 }
@@ -491,8 +492,8 @@ namespace CyriLio.Managers
                                 totalTrialCount = sessionItemSetValuePutRequest.MultiValues?.Count() ?? 0;
                                 if (totalTrialCount > 0)
                                 {
-                                    num = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
-                                    value = Math.Round(((decimal)num / (decimal)totalTrialCount) * 100, 2);
+                                    positiveCount = sessionItemSetValuePutRequest.MultiValues.Count(m => m.Value > default(decimal));
+                                    value = Math.Round(((decimal)positiveCount / totalTrialCount) * 100, 2);
                                 }
                             }
                         }
@@ -504,11 +505,9 @@ namespace CyriLio.Managers
                     {
                         // Counts only entries equal to 1 over the answered entries. Unanswered
                         // ones were already dropped, so they don't lower the percentage.
-                        Func<SetItemMultiValue, bool> func = i => i.Value != null && i.Value == 1;
-
-                        num = sessionItemSetValuePutRequest.MultiValues.Count(func);
+                        positiveCount = sessionItemSetValuePutRequest.MultiValues.Count(i => i.Value != null && i.Value == 1);
                         totalTrialCount = sessionItemSetValuePutRequest.MultiValues.Count();
-                        value = Math.Round(((decimal)num / (decimal)totalTrialCount) * 100, 2);
+                        value = Math.Round(((decimal)positiveCount / totalTrialCount) * 100, 2);
                     }
 
                     break;
@@ -516,14 +515,13 @@ namespace CyriLio.Managers
                 case LearnItemType.Rate:
                     if (sessionItemSetValuePutRequest.Value != null && sessionItemSetValuePutRequest.Duration != null)
                     {
-                        decimal num2 = sessionItemSetValuePutRequest.Duration.Value;
+                        decimal durationSeconds = sessionItemSetValuePutRequest.Duration.Value;
 
-                        if (num2 > 0M)
+                        if (durationSeconds > 0M)
                         {
                             // Responses per minute: 12 responses over 90 seconds gives 12 / 1.5 =
                             // 8.00. A missing or zero duration leaves the value at 0.
-                            decimal d2 = Math.Round(sessionItemSetValuePutRequest.Value.Value / (num2 / 60), 2);
-                            value = d2;
+                            value = Math.Round(sessionItemSetValuePutRequest.Value.Value / (durationSeconds / 60), 2);
                         }
                     }
 
@@ -645,14 +643,14 @@ namespace CyriLio.Managers
         /// </summary>
         public async Task<bool> CanBeGraphedWithNoData(LearnItemType learnType, int sessionId, int itemId)
         {
-            bool bResult = false;
+            bool canBeGraphed = false;
             switch (learnType)
             {
                 case LearnItemType.Score:
                 case LearnItemType.Frequency:
                 case LearnItemType.Duration:
                 case LearnItemType.RatingScale:
-                    bResult = true;
+                    canBeGraphed = true;
                     break;
                 case LearnItemType.Rate:
                     var userId = _userManager.CurrentUser.Id;
@@ -661,11 +659,11 @@ namespace CyriLio.Managers
                         t.BundleItemId == itemId &&
                         t.UserId == userId);
 
-                    bResult = times.Any();
+                    canBeGraphed = times.Any();
                     break;
             }
 
-            return bResult;
+            return canBeGraphed;
         }
 
         /// <summary>
