@@ -131,14 +131,14 @@ namespace CyriLio.Managers
                         // A null criterion or a Task of 0 or less takes the ratio branch below.
                         if (currentCriteria?.Task > 0)
                         {
-                            var @event = await _databaseProxy.FirstOrDefaultAsync<SessionBundleLoadItems_TaskModel>(t => t.SessionId == sessionId && t.Id == currentCriteria.Task);
+                            var currentTask = await _databaseProxy.FirstOrDefaultAsync<SessionBundleLoadItems_TaskModel>(t => t.SessionId == sessionId && t.Id == currentCriteria.Task);
 
-                            if (@event != null)
+                            if (currentTask != null)
                             {
                                 // Matches the trial whose KeyCount equals the task's Percent. That
                                 // trial's raw Score becomes the fraction, so a score of 1 is shown
                                 // as "100.00%". When nothing matches, the result stays 0.
-                                var item = selectedTrials.FirstOrDefault(i => i.KeyCount == @event.Percent);
+                                var item = selectedTrials.FirstOrDefault(i => i.KeyCount == currentTask.Percent);
                                 if(item != null)
                                     percent = item.Value;
                             }

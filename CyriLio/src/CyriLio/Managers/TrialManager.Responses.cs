@@ -19,7 +19,7 @@ namespace CyriLio.Managers
     {
         /// <summary>
         /// The session-wide lookups run once and are then matched to each view model by
-        /// BundleItemId. m and o are null when nothing is stored for an item.
+        /// BundleItemId. bundleItem and datum are null when nothing is stored for an item.
         /// </summary>
         public async Task RestoreTrialResponses(IEnumerable<BaseTrialViewModel> vms, int sessionId)
         {
@@ -30,13 +30,13 @@ namespace CyriLio.Managers
 
             foreach (var vm in vms)
             {
-                var m = bundleItems.FirstOrDefault(b => b.Id == vm.BundleItemId);
-                var o = data.FirstOrDefault(d => d.ItemId == vm.BundleItemId);
+                var bundleItem = bundleItems.FirstOrDefault(b => b.Id == vm.BundleItemId);
+                var datum = data.FirstOrDefault(d => d.ItemId == vm.BundleItemId);
                 // The per-item filter is deferred. It runs over the already-loaded timers each
                 // time it is enumerated, and is empty when the item has no timers.
-                var t = trialTimers.Where(t => t.BundleItemId == vm.BundleItemId);
+                var itemTimers = trialTimers.Where(t => t.BundleItemId == vm.BundleItemId);
 
-                await RestoreTrialResponses(vm, m, o, mostRecentTimer, t);
+                await RestoreTrialResponses(vm, bundleItem, datum, mostRecentTimer, itemTimers);
             }
         }
 
@@ -95,9 +95,8 @@ namespace CyriLio.Managers
 
                 case LearnItemType.Frequency:
                     var freqVm = (FrequencyTrialViewModel) vm;
-                    var dto = (await _databaseProxy.WhereAsync<FrequencyTrialModel>(i => i.SessionId == vm.SessionId &&
-                        i.BundleItemId == vm.BundleItemId && i.UserId == userId))?.FirstOrDefault();
-                    var frequency = dto ?? new FrequencyTrialModel
+                    var frequency = (await _databaseProxy.WhereAsync<FrequencyTrialModel>(i => i.SessionId == vm.SessionId &&
+                        i.BundleItemId == vm.BundleItemId && i.UserId == userId))?.FirstOrDefault() ?? new FrequencyTrialModel
                     {
                         BundleItemId = vm.BundleItemId,
                         SessionId = vm.SessionId,
@@ -180,7 +179,7 @@ namespace CyriLio.Managers
                 
                 case LearnItemType.TaskAnalysis:
                     var taskAnalysisVm = (TaskAnalysisTrialViewModel) vm;
-                    var taskanalysis = (await _databaseProxy.WhereAsync<TaskAnalysisTrialModel>(i => i.SessionId == vm.SessionId &&
+                    var taskAnalysis = (await _databaseProxy.WhereAsync<TaskAnalysisTrialModel>(i => i.SessionId == vm.SessionId &&
                             i.BundleItemId == vm.BundleItemId && i.UserId == userId &&
                             i.TrialIndex == taskAnalysisVm.CurrentTrial))?.FirstOrDefault() ?? new TaskAnalysisTrialModel
                         {
@@ -200,21 +199,21 @@ namespace CyriLio.Managers
                         // The row's Id is overwritten with the task's TaskId before saving, so a
                         // saved task analysis row carries the task's id rather than a generated
                         // one.
-                        taskanalysis.Id = taskAnalysisVm.TrialTasks[taskAnalysisVm.CurrentTrial - 1].TaskId;
-                        taskanalysis.SelectedPromptId = selectedPrompt.Id;
-                        taskanalysis.IsCurrentFocus = selectedPrompt.IsCurrentFocus;
-                        await _databaseProxy.SaveAsync(taskanalysis);
+                        taskAnalysis.Id = taskAnalysisVm.TrialTasks[taskAnalysisVm.CurrentTrial - 1].TaskId;
+                        taskAnalysis.SelectedPromptId = selectedPrompt.Id;
+                        taskAnalysis.IsCurrentFocus = selectedPrompt.IsCurrentFocus;
+                        await _databaseProxy.SaveAsync(taskAnalysis);
                     }
                     else
                     {
-                        await _databaseProxy.DeleteAsync(taskanalysis);
+                        await _databaseProxy.DeleteAsync(taskAnalysis);
                     }
 
                     break;
                 
                 case LearnItemType.PercentIndependent:
                     var percentIndVm = (PercentIndependentTrialViewModel) vm;
-                    var percentind = (await _databaseProxy.WhereAsync<PercentIndependentTrialModel>(i => i.SessionId == vm.SessionId &&
+                    var percentInd = (await _databaseProxy.WhereAsync<PercentIndependentTrialModel>(i => i.SessionId == vm.SessionId &&
                         i.BundleItemId == vm.BundleItemId && i.UserId == userId && i.TrialIndex == percentIndVm.CurrentTrial))?.FirstOrDefault() ?? new PercentIndependentTrialModel
                     {
                         BundleItemId = vm.BundleItemId,
@@ -223,18 +222,18 @@ namespace CyriLio.Managers
                         UserId = userId
                     };
 
-                    var selectedPrompId = percentIndVm.PercentIndependentResponses
+                    var selectedIndPrompt = percentIndVm.PercentIndependentResponses
                         .FirstOrDefault(i => i.TrialNumber == percentIndVm.CurrentTrial)?
                         .SelectedPrompt;
 
-                    if (selectedPrompId != null)
+                    if (selectedIndPrompt != null)
                     {
-                        percentind.SelectedPromptId = selectedPrompId.Id;
-                        await _databaseProxy.SaveAsync(percentind);
+                        percentInd.SelectedPromptId = selectedIndPrompt.Id;
+                        await _databaseProxy.SaveAsync(percentInd);
                     }
                     else
                     {
-                        await _databaseProxy.DeleteAsync(percentind);
+                        await _databaseProxy.DeleteAsync(percentInd);
                     }
 
                     break;

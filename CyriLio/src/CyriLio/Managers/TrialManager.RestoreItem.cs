@@ -231,9 +231,7 @@ namespace CyriLio.Managers
                             && i.BundleItemId == vm.BundleItemId
                             && i.UserId == userId))?.OrderBy(t => t.TrialIndex).ToList();
 
-                        var taskAnalysisViewModel = (TaskAnalysisTrialViewModel)vm;
-
-                        var taskVm = taskAnalysisViewModel;
+                        var taskVm = (TaskAnalysisTrialViewModel)vm;
 
                         // Tasks are loaded only if the view model has none yet. Tasks it already
                         // holds are reused as they are.
@@ -267,7 +265,7 @@ namespace CyriLio.Managers
 
                             if (task?.IsCurrentFocus is true)
                             {
-                                taskAnalysisViewModel.FocusItemCount++;
+                                taskVm.FocusItemCount++;
                             }
 
                             task?.Prompts?.ForEach(p => newAnswer.PromptChoices.Add(p.ForTrial(i, task.IsCurrentFocus)));
@@ -285,11 +283,11 @@ namespace CyriLio.Managers
                             // whose trial or prompt no longer exists are skipped.
                             foreach (var entity in allTasks)
                             {
-                                var trialBeingRestored = taskVm.TaskAnalysisResponses?.FirstOrDefault(t => t.TrialNumber == entity.TrialIndex)?.PromptChoices?.FirstOrDefault(p => p.Id == entity.PromptId);
+                                var savedPrompt = taskVm.TaskAnalysisResponses?.FirstOrDefault(t => t.TrialNumber == entity.TrialIndex)?.PromptChoices?.FirstOrDefault(p => p.Id == entity.PromptId);
 
-                                if (trialBeingRestored != null)
+                                if (savedPrompt != null)
                                 {
-                                    trialBeingRestored.IsPositive = true;
+                                    savedPrompt.IsPositive = true;
                                 }
                             }
 
@@ -312,8 +310,8 @@ namespace CyriLio.Managers
                             && i.BundleItemId == vm.BundleItemId
                             && i.UserId == userId))?.OrderBy(t => t.TrialIndex).ToList();
 
-                        var taskVm2 = (PercentIndependentTrialViewModel)vm;
-                        taskVm2.PercentIndependentResponses.Clear();
+                        var percentIndVm = (PercentIndependentTrialViewModel)vm;
+                        percentIndVm.PercentIndependentResponses.Clear();
 
                         // Starts at trial 1 when nothing is saved. Otherwise it starts one past
                         // the highest saved TrialIndex, so with trials 1 to 4 saved it opens at 5.
@@ -322,7 +320,7 @@ namespace CyriLio.Managers
                         {
                             // The prompt choices are fetched once; every trial's answer gets copies
                             // of its own.
-                            var percentTaskInd = (await GetTrialPromptChoices(vm.SessionId, vm.BundleItemId, true)).ToList();
+                            var percentIndPrompts = (await GetTrialPromptChoices(vm.SessionId, vm.BundleItemId, true)).ToList();
 
                             // Unlike the Percent Correct case, bundleItem is dereferenced here
                             // without a null check.
@@ -339,26 +337,26 @@ namespace CyriLio.Managers
 
                                 newAnswer.PromptSelectionChanged += prompt => UpdateIndependentTrialResult(vm, prompt);
 
-                                percentTaskInd.ForEach(p => newAnswer.PromptChoices.Add(p.ForTrial(indEntity.TrialIndex)));
+                                percentIndPrompts.ForEach(p => newAnswer.PromptChoices.Add(p.ForTrial(indEntity.TrialIndex)));
 
-                                var wasPositive = newAnswer.PromptChoices?.FirstOrDefault(p => p.Id == indEntity.PromptId);
+                                var savedPrompt = newAnswer.PromptChoices?.FirstOrDefault(p => p.Id == indEntity.PromptId);
 
-                                if (wasPositive != null)
+                                if (savedPrompt != null)
                                 {
-                                    wasPositive.IsPositive = true;
+                                    savedPrompt.IsPositive = true;
                                 }
 
-                                taskVm2.PercentIndependentResponses.Add(newAnswer);
+                                percentIndVm.PercentIndependentResponses.Add(newAnswer);
                             }
 
                             nextTrial = percentIndTrials.Max(t => t.TrialIndex) + 1;
 
-                            taskVm2.PercentIndependentResponses.ForEach(tvm => tvm.PromptChoices = new ObservableCollection<TrialPrompt>(tvm.PromptChoices.OrderBy(p => p.SortOrder)));
+                            percentIndVm.PercentIndependentResponses.ForEach(tvm => tvm.PromptChoices = new ObservableCollection<TrialPrompt>(tvm.PromptChoices.OrderBy(p => p.SortOrder)));
                         }
 
-                        taskVm2.CurrentTrial = nextTrial;
+                        percentIndVm.CurrentTrial = nextTrial;
 
-                        await taskVm2.LoadCurrentIndTrialAnswer();
+                        await percentIndVm.LoadCurrentIndTrialAnswer();
                         break;
 
                     case LearnItemType.TimeSampling:

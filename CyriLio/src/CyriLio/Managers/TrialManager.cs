@@ -40,7 +40,7 @@ namespace CyriLio.Managers
             // same list instance is shared by every step that gets it; a restored answer copies it.
             var dataAdditionalPrompts = (await GetTrialPromptChoices(sessionId, itemId, true)).Distinct(new TrialPromptEqualityComparer()).ToList();
 
-            var trial = 0;
+            var trialNumber = 0;
             var taskTrials = new List<TaskAnalysisTask>();
 
             // With no current criterion, every step is marked current and gets the default
@@ -49,7 +49,7 @@ namespace CyriLio.Managers
             {
                 foreach (var task in tasks.OrderBy(i => i.SortOrder))
                 {
-                    taskTrials.Add(new TaskAnalysisTask(task.Id, ++trial, task.Name, true)
+                    taskTrials.Add(new TaskAnalysisTask(task.Id, ++trialNumber, task.Name, true)
                     {
                         Prompts = dataAdditionalPrompts
                     });
@@ -64,7 +64,7 @@ namespace CyriLio.Managers
                 var additionalCriteriaList = additionalCriteria.ToList();
                 var sessionDatum = await GetSessionDatum(sessionId, itemId);
                 var chainingMethod = sessionDatum.ChainingMethod;
-                var untranied = sessionDatum.UntrainedSteps;
+                var untrainedSteps = sessionDatum.UntrainedSteps;
 
                 // A criterion task of 0 marks every step as current. Each step uses its own
                 // additional-criteria prompts when it has any, else the default prompts.
@@ -74,18 +74,18 @@ namespace CyriLio.Managers
                     {
                         var isCurrentTask = currentCriteria.Task == 0 || task.Id == currentCriteria.Task;
                         var taskCriteriaIds = GetTaskCriteriaIds(criteria, task);
-                        var rval = new TaskAnalysisTask(task.Id, ++trial, task.Name, isCurrentTask);
+                        var taskTrial = new TaskAnalysisTask(task.Id, ++trialNumber, task.Name, isCurrentTask);
                         var taskAdditionalCriteria = additionalCriteriaList?.Where(i => taskCriteriaIds.Contains(i.CriteriaId)).ToList();
                         if (taskAdditionalCriteria.Any())
                         {
-                            rval.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                            taskTrial.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                         }
                         else
                         {
-                            rval.Prompts = dataAdditionalPrompts;
+                            taskTrial.Prompts = dataAdditionalPrompts;
                         }
                         
-                        taskTrials.Add(rval);
+                        taskTrials.Add(taskTrial);
                     }
                 }
                 else if (chainingMethod == 1)
@@ -94,22 +94,22 @@ namespace CyriLio.Managers
                     // before it and those after it in sort order. If no step matches the
                     // criterion's task, it never flips, and every non-current step takes the
                     // "before" branch.
-                    var inActiveFound = false;
+                    var currentTaskFound = false;
                     
                     foreach (var task in tasks.OrderBy(i => i.SortOrder))
                     {
                         var isCurrentTask = task.Id == currentCriteria.Task;
                         var taskCriteriaIds = GetTaskCriteriaIds(criteria, task);
-                        var rval = new TaskAnalysisTask(task.Id, ++trial, task.Name, isCurrentTask);
+                        var taskTrial = new TaskAnalysisTask(task.Id, ++trialNumber, task.Name, isCurrentTask);
                         
                         // For untrained steps, the current step gets the item's default prompts.
                         // Every other step gets all of its additional-criteria prompts, ordered by
                         // AdditionalId.
-                        if (untranied)
+                        if (untrainedSteps)
                         {
                             if (isCurrentTask)
                             {
-                                rval.Prompts = dataAdditionalPrompts;
+                                taskTrial.Prompts = dataAdditionalPrompts;
                             }
                             else
                             {
@@ -118,43 +118,43 @@ namespace CyriLio.Managers
                                     .OrderBy(i => i.AdditionalId)
                                     .ToList();
 
-                                rval.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                                taskTrial.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                             }
                         }
                         else if (isCurrentTask)
                         {
-                            rval.Prompts = dataAdditionalPrompts;
-                            inActiveFound = true;
+                            taskTrial.Prompts = dataAdditionalPrompts;
+                            currentTaskFound = true;
                         }
-                        else if (!inActiveFound)
+                        else if (!currentTaskFound)
                         {
                             var taskAdditionalCriteria = additionalCriteriaList?.Where(i => taskCriteriaIds.Contains(i.CriteriaId)).ToList();
-                            rval.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                            taskTrial.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                         }
                         else
                         {
                             var taskAdditionalCriteria = additionalCriteriaList?.Where(i => taskCriteriaIds.Contains(i.CriteriaId)).ToList();
-                            rval.Prompts = GetFirstPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                            taskTrial.Prompts = GetFirstPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                         }
 
-                        taskTrials.Add(rval);
+                        taskTrials.Add(taskTrial);
                     }
                 }
                 else if (chainingMethod == 2)
                 {
-                    var inActiveFound = false;
+                    var currentTaskFound = false;
                     
                     foreach (var task in tasks.OrderBy(i => i.SortOrder))
                     {
                         var isCurrentTask = task.Id == currentCriteria.Task;
                         var taskCriteriaIds = GetTaskCriteriaIds(criteria, task);
-                        var rval = new TaskAnalysisTask(task.Id, ++trial, task.Name, isCurrentTask);
+                        var taskTrial = new TaskAnalysisTask(task.Id, ++trialNumber, task.Name, isCurrentTask);
                         
-                        if (untranied)
+                        if (untrainedSteps)
                         {
                             if (isCurrentTask)
                             {
-                                rval.Prompts = dataAdditionalPrompts;
+                                taskTrial.Prompts = dataAdditionalPrompts;
                             }
                             else
                             {
@@ -163,26 +163,26 @@ namespace CyriLio.Managers
                                     .OrderBy(i => i.AdditionalId)
                                     .ToList();
                                 
-                                rval.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                                taskTrial.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                             }
                         }
                         else if (isCurrentTask)
                         {
-                            rval.Prompts = dataAdditionalPrompts;
-                            inActiveFound = true;
+                            taskTrial.Prompts = dataAdditionalPrompts;
+                            currentTaskFound = true;
                         }
-                        else if (!inActiveFound)
+                        else if (!currentTaskFound)
                         {
                             var taskAdditionalCriteria = additionalCriteriaList?.Where(i => taskCriteriaIds.Contains(i.CriteriaId)).ToList();
-                            rval.Prompts = GetFirstPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                            taskTrial.Prompts = GetFirstPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                         }
                         else
                         {
                             var taskAdditionalCriteria = additionalCriteriaList?.Where(i => taskCriteriaIds.Contains(i.CriteriaId)).ToList();
-                            rval.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, rval.TrialNumber);
+                            taskTrial.Prompts = GetAllPromptsFromCriteriaAdditional(taskAdditionalCriteria, taskTrial.TrialNumber);
                         }
 
-                        taskTrials.Add(rval);
+                        taskTrials.Add(taskTrial);
                     }
                 }
                 
@@ -198,22 +198,21 @@ namespace CyriLio.Managers
 
             try
             {
-                var session_Bundle_LoadItem = await GetTrial(itemId, sessionId);
+                var bundleItem = await GetTrial(itemId, sessionId);
 
                 // A null or zero trial count leaves the result as an empty list with interval
                 // length 0. This check also keeps the division below from dividing by zero.
-                if (session_Bundle_LoadItem.Trials != null && session_Bundle_LoadItem.Trials != 0)
+                if (bundleItem.Trials != null && bundleItem.Trials != 0)
                 {
                     var trialNumber = 0;
                     // Integer division drops any remainder, so intervals can end short of the
                     // timer. 10:00 over 4 trials gives 600 / 4 = 150 s per interval, labelled
                     // "0:00 - 2:30", "2:30 - 5:00" and so on. 10:05 over 4 gives 605 / 4 = 151, so
                     // the last interval ends at 604 s, "10:04".
-                    var sessionLength = ((session_Bundle_LoadItem.TimerMin * 60) + session_Bundle_LoadItem.TimerSec) / session_Bundle_LoadItem.Trials;
-                    var seconds = sessionLength;
+                    var seconds = ((bundleItem.TimerMin * 60) + bundleItem.TimerSec) / bundleItem.Trials;
                     singleIntervalLength = seconds.Value;
 
-                    trials = Enumerable.Range(0, session_Bundle_LoadItem.Trials.Value)
+                    trials = Enumerable.Range(0, bundleItem.Trials.Value)
                         .Select(i => new
                         {
                             start = (i * seconds),
