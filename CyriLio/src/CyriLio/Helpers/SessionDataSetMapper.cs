@@ -221,8 +221,8 @@ public class SessionDataSetMapper
         var abcBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(i => i.IsBehavior);
         if (abcBundleItems.Any())
         {
-            var items = abcBundleItems.Select(a => a.Id).ToList();
-            var abcData = await sessionProxy.GetAbcDataAsync(dataSet.SessionId, items);
+            var itemIds = abcBundleItems.Select(a => a.Id).ToList();
+            var abcData = await sessionProxy.GetAbcDataAsync(dataSet.SessionId, itemIds);
             // A null Result stores no ABC data, and the returned list stays empty.
             if (abcData.Result != null)
             {

@@ -41,9 +41,7 @@ namespace CyriLio.Managers
             var sessionTimers = await _databaseProxy.WhereAsync<SessionTimerModel>(t => t.SessionId == sessionId && t.UserId == userId);
 
             // Newest by Start first; returns null when the user has no timers for the session.
-            var sessionTimer = sessionTimers.OrderByDescending(t => t.Start).FirstOrDefault();
-
-            return sessionTimer;
+            return sessionTimers.OrderByDescending(t => t.Start).FirstOrDefault();
         }
 
         public async Task CreateOrToggleSessionTimer(int sessionId, bool isActive, Location location, ITrialTimerManager trialTimerManager)
@@ -51,9 +49,9 @@ namespace CyriLio.Managers
             var userId = _userManager.CurrentUser.Id;
             // Only the current user's open timer (no End) is reused; a stopped timer is never
             // reopened, so starting after a stop creates a new record.
-            var asyncSessionTimer = await _databaseProxy.FirstOrDefaultAsync<SessionTimerModel>(i => i.SessionId == sessionId && i.UserId == userId && i.End == null);
+            var openSessionTimer = await _databaseProxy.FirstOrDefaultAsync<SessionTimerModel>(i => i.SessionId == sessionId && i.UserId == userId && i.End == null);
 
-            SessionTimerModel sessionTimer = asyncSessionTimer ?? new SessionTimerModel { SessionId = sessionId, UserId = userId };
+            SessionTimerModel sessionTimer = openSessionTimer ?? new SessionTimerModel { SessionId = sessionId, UserId = userId };
 
             if (isActive)
             {
@@ -74,12 +72,12 @@ namespace CyriLio.Managers
             // report fails.
             await _databaseProxy.SaveAsync(sessionTimer);
 
-            var sessionOutcome = isActive 
+            var timeCommand = isActive 
                 ? LearnSessionTimeCommand.Start 
                 : LearnSessionTimeCommand.Stop;
 
             // A null location sends null coordinates instead of failing.
-            await _sessionProxy.SetSessionTimeAsync(sessionId, sessionOutcome, sessionTimer.Start,
+            await _sessionProxy.SetSessionTimeAsync(sessionId, timeCommand, sessionTimer.Start,
                 sessionTimer.End, location?.Latitude, location?.Longitude);
         }
 
