@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Bramenex.Api.Client.Enums;
 using CyriLio.Helpers;
 using CyriLio.Interfaces;
 using CyriLio.Models.Trials;
@@ -163,7 +164,7 @@ namespace CyriLio.ViewModels
             _dialogHelper.HideDialog();
         }
 
-        private async Task<string> GetTargetVmValue(Core.Models.SessionDataSet.BundleItemModel bundleItem,
+        private async Task<string> GetTargetVmValue(BundleItemModel bundleItem,
             IEnumerable<SessionTrialBaseModel> branchTrialData)
         {
             // A trial type not listed below yields an empty string.
@@ -171,7 +172,7 @@ namespace CyriLio.ViewModels
 
             switch (bundleItem.Type)
             {
-                case Api.Client.Enums.LearnItemType.Rate:
+                case LearnItemType.Rate:
 
                     // Only the first record's score is used. With no record, the score counts as
                     // 0.
@@ -195,14 +196,14 @@ namespace CyriLio.ViewModels
                     var rateValue = (decimal)(rate?.Score ?? 0) * (60 / (decimal)total);
                     value = $"{rateValue:f2}";
                     break;
-                case Api.Client.Enums.LearnItemType.Score:
+                case LearnItemType.Score:
                     // Score, frequency and rating show only the first record's value, or "0" with
                     // no records.
                     value = branchTrialData.Any()
                         ? ((ScoreTrialModel)branchTrialData.FirstOrDefault())?.ScoreValue.ToString()
                         : "0";
                     break;
-                case Api.Client.Enums.LearnItemType.Duration:
+                case LearnItemType.Duration:
 
                     if (!branchTrialData.Any())
                     {
@@ -215,12 +216,12 @@ namespace CyriLio.ViewModels
                     var time = TimeSpan.FromSeconds(await _graphingManager.GetTrialDuration(_sessionId, bundleItem.Id));
                     value = time.ToString(@"h\:mm\:ss");
                     break;
-                case Api.Client.Enums.LearnItemType.Frequency:
+                case LearnItemType.Frequency:
                     value = branchTrialData.Any()
                         ? ((FrequencyTrialModel)branchTrialData.FirstOrDefault())?.Score.ToString()
                         : "0";
                     break;
-                case Api.Client.Enums.LearnItemType.PercentCorrect:
+                case LearnItemType.PercentCorrect:
                     // A null or zero Trials count shows Resource.NoMax as the maximum. For
                     // example, 3 records and Trials 10 show "3 / 10".
                     var correctMaxTrial = bundleItem.Trials != null && bundleItem.Trials != 0 ? bundleItem.Trials.ToString() : Resource.NoMax;
@@ -236,7 +237,7 @@ namespace CyriLio.ViewModels
                         value = $"0 / {correctMaxTrial}";
                     }
                     break;
-                case Api.Client.Enums.LearnItemType.PercentIndependent:
+                case LearnItemType.PercentIndependent:
                     var indMaxTrial = bundleItem.Trials != null && bundleItem.Trials != 0 ? bundleItem.Trials.ToString() : Resource.NoMax;
 
                     if (branchTrialData.Any())
@@ -250,12 +251,12 @@ namespace CyriLio.ViewModels
                         value = $"0 / {indMaxTrial}";
                     }
                     break;
-                case Api.Client.Enums.LearnItemType.RatingScale:
+                case LearnItemType.RatingScale:
                     value = branchTrialData.Any()
                         ? ((RatingScaleTrialModel)branchTrialData.FirstOrDefault())?.Rating?.ToString()
                         : "0";
                     break;
-                case Api.Client.Enums.LearnItemType.TimeSampling:
+                case LearnItemType.TimeSampling:
                     // Unlike the percent types, a missing Trials count shows here as 0, not NoMax.
                     var timeSamplingMax = bundleItem.Trials ?? 0;
 
@@ -270,7 +271,7 @@ namespace CyriLio.ViewModels
                     }
 
                     break;
-                case Api.Client.Enums.LearnItemType.TaskAnalysis:
+                case LearnItemType.TaskAnalysis:
                     var promptNames = await _trialManager.GetTaskAnalysisTrialNames(_sessionId, bundleItem.Id);
                     // If no prompt names come back, the maximum is null and prints as empty, so
                     // the value reads like "4 / ".
@@ -278,22 +279,22 @@ namespace CyriLio.ViewModels
 
                     if (branchTrialData.Any())
                     {
-                        var correctTrials = branchTrialData.Cast<TaskAnalysisTrialModel>();
+                        var taskAnalysisTrials = branchTrialData.Cast<TaskAnalysisTrialModel>();
 
                         // When prompts count as negative, only independent responses count.
                         // Otherwise, every prompt except error and no-response counts.
                         if (await _trialManager.GetPromptsAsNegative(_sessionId, bundleItem.Id))
                         {
-                            var correctCount2 =
-                                correctTrials.Count(i => i.SelectedPromptId == TrialPrompt.IndPromptingItem.Id);
-                            value = $"{correctCount2} / {maxValueString}";
+                            var independentCount =
+                                taskAnalysisTrials.Count(i => i.SelectedPromptId == TrialPrompt.IndPromptingItem.Id);
+                            value = $"{independentCount} / {maxValueString}";
                         }
                         else
                         {
-                            var correctCount2 = correctTrials.Count(i =>
+                            var correctCount = taskAnalysisTrials.Count(i =>
                                 i.SelectedPromptId != TrialPrompt.ErrPromptingItem.Id &&
                                 i.SelectedPromptId != TrialPrompt.NrPromptingItem.Id);
-                            value = $"{correctCount2} / {maxValueString}";
+                            value = $"{correctCount} / {maxValueString}";
                         }
                     }
                     else
