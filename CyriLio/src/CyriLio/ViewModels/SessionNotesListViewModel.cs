@@ -84,11 +84,11 @@ namespace CyriLio.ViewModels
         {
             // True when any service lists at least one required template. Without any required
             // item, the list counts as complete.
-            var hasAnyNotesComplete = SessionNoteGroupedItems.Any(i => i.SessionNotesItems.Any(ii => ii.IsRequired));
+            var hasAnyRequiredNotes = SessionNoteGroupedItems.Any(i => i.SessionNotesItems.Any(ii => ii.IsRequired));
 
             // One required item without a saved response makes this false. Items that are not
             // required never affect it.
-            AllRequiredNotesCompleted = hasAnyNotesComplete == false ||
+            AllRequiredNotesCompleted = hasAnyRequiredNotes == false ||
                                         SessionNoteGroupedItems.All(i =>
                                             i.SessionNotesItems.Where(ii => ii.IsRequired).All(iii => iii.RequiredInfoComplete));
         }
@@ -136,18 +136,18 @@ namespace CyriLio.ViewModels
 
                 // Builds one group per billing line. Templates from every service go into one
                 // shared list, so the same template ID can appear more than once.
-                foreach (var city in billingServiceCodes)
+                foreach (var billingServiceCode in billingServiceCodes)
                 {
-                    var relevantTemplates = await _AppointmentManager.GetSessionNoteTemplatesForServiceCodeAsync(city.BillingCodeId);
+                    var relevantTemplates = await _AppointmentManager.GetSessionNoteTemplatesForServiceCodeAsync(billingServiceCode.BillingCodeId);
                     _SessionNoteTemplates.AddRange(relevantTemplates);
 
                     var serviceCodeSessionNoteTemplates =
-                        await _AppointmentManager.GetServiceCodeSessionNoteTemplatesForServiceCodeAsync(city.BillingCodeId);
+                        await _AppointmentManager.GetServiceCodeSessionNoteTemplatesForServiceCodeAsync(billingServiceCode.BillingCodeId);
                     
                     var groupItem = new SessionNotesGroupItemViewModel()
                     {
-                        Title = city.BillingCodeDescription,
-                        SegmentId = city.Segment
+                        Title = billingServiceCode.BillingCodeDescription,
+                        SegmentId = billingServiceCode.Segment
                     };
 
                     foreach (var sessionNoteTemplate in relevantTemplates)
@@ -159,10 +159,10 @@ namespace CyriLio.ViewModels
                             sessionNoteTemplate.Name, 
                             sessionNoteTemplate.Description, 
                             noteTemplateIsRequired,
-                            city.Segment,
+                            billingServiceCode.Segment,
                             false);
 
-                        var sessionNoteResponse = await _AppointmentManager.GetSingleSessionNoteResponseAsync(eventModel.Id, city.Segment, sessionNoteTemplate.TemplateId);
+                        var sessionNoteResponse = await _AppointmentManager.GetSingleSessionNoteResponseAsync(eventModel.Id, billingServiceCode.Segment, sessionNoteTemplate.TemplateId);
 
                         // Only ever set to true here, once any service has a required template.
                         if (noteTemplateIsRequired && !HasRequiredNotes)
@@ -195,20 +195,20 @@ namespace CyriLio.ViewModels
             {
                 // Looked up by template ID only. The first match from the shared list is used, and
                 // the segment is passed separately.
-                var sessionNoteVm = _SessionNoteTemplates.FirstOrDefault(i => i.TemplateId == itemVm.TemplateId);
+                var sessionNoteTemplate = _SessionNoteTemplates.FirstOrDefault(i => i.TemplateId == itemVm.TemplateId);
 
-                CoreMethods.PushPageModelWithNewNavigation<SessionNoteViewModel>(Tuple.Create(sessionNoteVm, _EventModel, itemVm.SegmentId), true);
+                CoreMethods.PushPageModelWithNewNavigation<SessionNoteViewModel>(Tuple.Create(sessionNoteTemplate, _EventModel, itemVm.SegmentId), true);
             });
 
-            MessagingCenter.Instance.Subscribe<SessionNoteViewModel, SessionNoteResponse>(this, "SESSION_NOTE_SAVED", (vm, sessionNote) =>
+            MessagingCenter.Instance.Subscribe<SessionNoteViewModel, SessionNoteResponse>(this, SessionNoteViewModel.SessionNoteSavedMessage, (vm, sessionNote) =>
             {
                 // A saved note whose segment or template is not in the list changes nothing, but
                 // the completion check still runs.
-                var session = SessionNoteGroupedItems?.FirstOrDefault(i => i.SegmentId == sessionNote.SegmentId)?.FirstOrDefault(ii => ii.TemplateId == sessionNote.TemplateId);
+                var sessionNoteItem = SessionNoteGroupedItems?.FirstOrDefault(i => i.SegmentId == sessionNote.SegmentId)?.FirstOrDefault(ii => ii.TemplateId == sessionNote.TemplateId);
 
-                if (session != null)
+                if (sessionNoteItem != null)
                 {
-                    session.RequiredInfoComplete = true;
+                    sessionNoteItem.RequiredInfoComplete = true;
                 }
 
                 CheckSessionNotesForRequiredData();
@@ -218,7 +218,7 @@ namespace CyriLio.ViewModels
         protected override void ViewIsDisappearing(object sender, EventArgs e)
         {
             MessagingCenter.Instance.Unsubscribe<SessionNotesListItemViewModel>(this, "SESSION_NOTE_SELECTED");
-            MessagingCenter.Instance.Unsubscribe<SessionNoteViewModel, SessionNoteResponse>(this, "SESSION_NOTE_SAVED");
+            MessagingCenter.Instance.Unsubscribe<SessionNoteViewModel, SessionNoteResponse>(this, SessionNoteViewModel.SessionNoteSavedMessage);
             
             base.ViewIsDisappearing(sender, e);
         }
