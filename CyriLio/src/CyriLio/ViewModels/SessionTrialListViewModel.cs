@@ -208,9 +208,9 @@ namespace CyriLio.ViewModels
 
 			// Subscribed on appearing and removed on disappearing, so refreshes happen only while
 			// this page is shown.
-			MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, "APP_ENTERING_FOREGROUND", async (a) => await LockUiAndRefreshTrials());
+			MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, "APP_ENTERING_FOREGROUND", async (app) => await LockUiAndRefreshTrials());
 
-			MessagingCenter.Subscribe<BaseTrialViewModel>(this, "SESSION_TIMER_STARTED_FROM_ALERT", async (a) => await LockUiAndRefreshTrials(a));
+			MessagingCenter.Subscribe<BaseTrialViewModel>(this, "SESSION_TIMER_STARTED_FROM_ALERT", async (trial) => await LockUiAndRefreshTrials(trial));
 
 			// Sent on every appearance, including the return from the pinned page, whose timers
 			// were kept alive.
