@@ -21,15 +21,15 @@ namespace CyriLio.ViewModels.Items.Trials
             MaxTrialCount = bundle.Trials;
         }
         #region Defaulted from TrialPromptViewModel
-        private bool _isExpandedViewSet;
+        private bool _isExpandedView;
         public bool IsExpandedView
         {
-            get => _isExpandedViewSet;
+            get => _isExpandedView;
             set
             {
-                if (_isExpandedViewSet == value) return;
+                if (_isExpandedView == value) return;
 
-                _isExpandedViewSet = value;
+                _isExpandedView = value;
 
                 // The command is re-notified along with the flag.
                 OnPropertyChanged(nameof(PercentCorrectEyeTappedCommand));
@@ -37,15 +37,15 @@ namespace CyriLio.ViewModels.Items.Trials
             }
         }
 
-        private bool _promptsAreVisable;
+        private bool _promptsAreVisible;
         public bool PromptsAreVisible
         {
-            get => _promptsAreVisable;
+            get => _promptsAreVisible;
             set
             {
-                if (_promptsAreVisable == value) return;
+                if (_promptsAreVisible == value) return;
 
-                _promptsAreVisable = value;
+                _promptsAreVisible = value;
                 OnPropertyChanged(nameof(ToggleViewPromptsCommand));
                 OnPropertyChanged(nameof(PromptsAreVisible));
             }
@@ -125,23 +125,22 @@ namespace CyriLio.ViewModels.Items.Trials
             {
                 var percent = 0.0M;
 
-                // Despite its name, totalMaxTrials counts answered trials (IsCorrect not null),
-                // and totalCounted is the maximum. The percent is correct over answered, so 3
-                // correct of 4 answered returns 75, whatever the maximum.
-                var totalMaxTrials = (decimal)(PercentCompleteAnswers?.Count(i => i.IsCorrect != null) ?? 0);
-                var totalCounted = MaxTrialCount ?? 0;
+                // The percent is correct over answered (IsCorrect not null), so 3 correct of 4
+                // answered returns 75, whatever the maximum.
+                var answeredCount = (decimal)(PercentCompleteAnswers?.Count(i => i.IsCorrect != null) ?? 0);
+                var maxTrials = MaxTrialCount ?? 0;
 
                 // With nothing answered, the result stays 0 and there is no division by zero.
-                if(totalMaxTrials > 0)
-                    percent = PercentCompleteAnswers.Count(i => i.IsCorrect == true) / totalMaxTrials;
+                if(answeredCount > 0)
+                    percent = PercentCompleteAnswers.Count(i => i.IsCorrect == true) / answeredCount;
 
-                if (totalCounted > 0)
+                if (maxTrials > 0)
                 {
                     // This branch is the only place ProgressBarWidth is set, so the bar moves only
                     // when this getter runs after a PercentCorrectCompleteValue change
                     // notification. Example: 4 answered of a maximum of 10 gives 0.4 of the scaled
                     // screen width.
-                    var decCompletePercent = totalMaxTrials / totalCounted;
+                    var decCompletePercent = answeredCount / maxTrials;
                     ProgressBarWidth = Device.Info.ScaledScreenSize.Width * (double)decCompletePercent;
                 }
 
@@ -182,15 +181,15 @@ namespace CyriLio.ViewModels.Items.Trials
             {
                 // Prompt choices are fetched once per view model and reused for every trial
                 // created later.
-                if (answers == null)
-                    answers = (await _trialManager.GetTrialPromptChoices(SessionId, BundleItemId, false)).ToList();
+                if (_answers == null)
+                    _answers = (await _trialManager.GetTrialPromptChoices(SessionId, BundleItemId, false)).ToList();
 
                 // A trial is created only the first time its number is visited, so revisiting
                 // keeps earlier responses.
                 var newAnswer = new PercentCorrectTrialAnswer
                 {
                     CanBeModified = SessionTimerExists && SessionTimerIsActive,
-                    PromptChoices = GetNewTrialAnswers(answers),
+                    PromptChoices = GetNewTrialAnswers(_answers),
                     TrialMax = MaxTrialCount is { } max && max > 0 ? max.ToString() : Resource.NoMax,
                     TrialNumber = CurrentTrial
                 };
@@ -203,15 +202,13 @@ namespace CyriLio.ViewModels.Items.Trials
 
             if(PromptsAreVisible)
             {
-                var currentAnswer = PercentCompleteAnswers?.FirstOrDefault(i => i.TrialNumber == CurrentTrial);
-                CurrentTrialItem = currentAnswer;
+                CurrentTrialItem = PercentCompleteAnswers?.FirstOrDefault(i => i.TrialNumber == CurrentTrial);
             }
             else
             {
                 PromptsAreVisible = true;
 
-                var currentAnswer = PercentCompleteAnswers?.FirstOrDefault(i => i.TrialNumber == CurrentTrial);
-                CurrentTrialItem = currentAnswer;
+                CurrentTrialItem = PercentCompleteAnswers?.FirstOrDefault(i => i.TrialNumber == CurrentTrial);
 
                 PromptsAreVisible = false;
             }
@@ -226,13 +223,13 @@ namespace CyriLio.ViewModels.Items.Trials
 
         #region Commands
 
-        private List<TrialPrompt> answers;
-        private ICommand _PercentCorrectEyeTappedCommand;
-        private ICommand _PreviousTrialCommand;
-        private ICommand _NextTrialCommand;
-        private ICommand _PositiveSelectedForPromptCommand;
-        private ICommand _NegativeSelectedForPromptCommand;
-        private ICommand _ResponseSelectedCommand;
+        private List<TrialPrompt> _answers;
+        private ICommand _percentCorrectEyeTappedCommand;
+        private ICommand _previousTrialCommand;
+        private ICommand _nextTrialCommand;
+        private ICommand _positiveSelectedForPromptCommand;
+        private ICommand _negativeSelectedForPromptCommand;
+        private ICommand _responseSelectedCommand;
         private ICommand _toggleViewPromptsCommand;
 
         /// <summary>
@@ -257,7 +254,7 @@ namespace CyriLio.ViewModels.Items.Trials
         }
 
         public ICommand PercentCorrectEyeTappedCommand =>
-            _PercentCorrectEyeTappedCommand ?? (_PercentCorrectEyeTappedCommand = new CanExecuteCommand<TrialPrompt>(itemBeingSelected =>
+            _percentCorrectEyeTappedCommand ?? (_percentCorrectEyeTappedCommand = new CanExecuteCommand<TrialPrompt>(itemBeingSelected =>
             {
                 // The command parameter is ignored; tracking records the new expanded state.
                 IsExpandedView = !IsExpandedView;
@@ -268,7 +265,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand PreviousTrialCommand =>
-            _PreviousTrialCommand ?? (_PreviousTrialCommand = new CanExecuteCommand(async () =>
+            _previousTrialCommand ?? (_previousTrialCommand = new CanExecuteCommand(async () =>
             {
                 // Each command checks the active-timer prompt first, so a decline leaves the state
                 // unchanged.
@@ -283,7 +280,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand NextTrialCommand =>
-            _NextTrialCommand ?? (_NextTrialCommand = new CanExecuteCommand(async () =>
+            _nextTrialCommand ?? (_nextTrialCommand = new CanExecuteCommand(async () =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
@@ -297,7 +294,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand PositiveSelectedForPromptCommand =>
-            _PositiveSelectedForPromptCommand ?? (_PositiveSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
+            _positiveSelectedForPromptCommand ?? (_positiveSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
@@ -313,7 +310,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand NegativeSelectedForPromptCommand =>
-            _NegativeSelectedForPromptCommand ?? (_NegativeSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
+            _negativeSelectedForPromptCommand ?? (_negativeSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
@@ -327,7 +324,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand ResponseSelectedCommand =>
-            _ResponseSelectedCommand ?? (_ResponseSelectedCommand = new Command<PercentCorrectTrialAnswer>(async answer =>
+            _responseSelectedCommand ?? (_responseSelectedCommand = new Command<PercentCorrectTrialAnswer>(async answer =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
