@@ -128,10 +128,10 @@ namespace CyriLio.ViewModels.Items.Trials
                 decimal value = 0;
                 // Counts every step with any selected prompt, not just independent ones. It drives
                 // the progress bar.
-                decimal totalIndCues = TaskAnalysisResponses?.Count(i => i.SelectedPrompt != null) ?? 0;
+                decimal answeredSteps = TaskAnalysisResponses?.Count(i => i.SelectedPrompt != null) ?? 0;
                 decimal maxTrialCount = MaxTrialCount;
 
-                if (totalIndCues > 0)
+                if (answeredSteps > 0)
                 {
                     // With CountPromptsAsNegative, only the independent prompt counts. Otherwise
                     // every prompt except error and no-response counts.
@@ -147,7 +147,7 @@ namespace CyriLio.ViewModels.Items.Trials
                 // previous width. Example: 5 of 10 steps answered on a 360-wide screen gives 180.
                 if (maxTrialCount > 0)
                 {
-                    decimal currentPercent = totalIndCues / maxTrialCount;
+                    decimal currentPercent = answeredSteps / maxTrialCount;
                     // The getter sets ProgressBarWidth, so raising TaskAnalysisValue is what
                     // refreshes the progress bar.
                     ProgressBarWidth = (Device.Info.ScaledScreenSize.Width * (double)currentPercent);
@@ -294,10 +294,10 @@ namespace CyriLio.ViewModels.Items.Trials
                     {
                         // Clears any earlier positive prompt first, so an answer never holds two
                         // selected prompts.
-                        var ttAnswer =
+                        var previouslySelected =
                             CurrentTrialAnswer.PromptChoices.FirstOrDefault(i => i.IsPositive.HasValue && i.IsPositive.Value);
-                        if (ttAnswer != null)
-                            ttAnswer.IsPositive = null; // remove the positive reponse
+                        if (previouslySelected != null)
+                            previouslySelected.IsPositive = null; // remove the positive reponse
 
                         itemBeingSelected.IsPositive = true;
                     }
