@@ -278,12 +278,12 @@ namespace CyriLio.ViewModels.Items.Trials
             SessionType = bundleItem.SessionType;
             LearnType = bundleItem.Type;
             SortOrder = bundleItem.SortOrder;
-            CellWidth = Device.Info.ScaledScreenSize.Width; ;
+            CellWidth = Device.Info.ScaledScreenSize.Width;
             IsBehavior = bundleItem.IsBehavior;
         }
         
-        private ICommand openTrialDetailsMenuCommand;
-        public ICommand OpenTrialDetailsMenuCommand => openTrialDetailsMenuCommand ??= new CanExecuteCommand(() =>
+        private ICommand _openTrialDetailsMenuCommand;
+        public ICommand OpenTrialDetailsMenuCommand => _openTrialDetailsMenuCommand ??= new CanExecuteCommand(() =>
         {
             // Pass this object to the parent to pass to the details view
             if (_parentViewModel is SessionTrialListViewModelBase sessionTrialListViewModel)

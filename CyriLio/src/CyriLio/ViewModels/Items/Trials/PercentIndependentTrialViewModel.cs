@@ -10,7 +10,7 @@ public class PercentIndependentTrialViewModel : BaseTrialViewModel
     private int? maxTrialCount;
     private int currentTrial = 1;
     private bool isExpandedView;
-    private List<TrialPrompt> Answers;
+    private List<TrialPrompt> answers;
     private double progressBarWidth;
     private ICommand previousTrialCommand;
     private ICommand nextTrialCommand;
@@ -153,8 +153,8 @@ public class PercentIndependentTrialViewModel : BaseTrialViewModel
 
         if (!indTrialResponseExists)
         {
-            if (Answers == null)
-                Answers = (await _trialManager.GetTrialPromptChoices(SessionId, BundleItemId, true)).ToList();
+            if (answers == null)
+                answers = (await _trialManager.GetTrialPromptChoices(SessionId, BundleItemId, true)).ToList();
 
             string maxLabel = MaxTrialCount is not null and not 0
                 ? $"{MaxTrialCount}"
@@ -163,7 +163,7 @@ public class PercentIndependentTrialViewModel : BaseTrialViewModel
             var item = new PercentIndependentTrialAnswer
             {
                 MaxText = maxLabel,
-                PromptChoices = GetNewIndTrialAnswers(Answers),
+                PromptChoices = GetNewIndTrialAnswers(answers),
                 TrialNumber = CurrentTrial,
             };
 
