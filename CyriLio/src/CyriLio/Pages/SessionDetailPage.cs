@@ -19,7 +19,7 @@ namespace CyriLio.Pages
         {
             InitializeComponent();
 
-            ToolbarItems.Add(new MENUToolbarItem(this));
+            ToolbarItems.Add(new MenuToolbarItem(this));
 
             BindingContext = _sessionDetailViewModel = sessionDetailViewModel;
 

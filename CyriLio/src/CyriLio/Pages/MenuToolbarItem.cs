@@ -5,9 +5,9 @@ namespace CyriLio.Pages;
 /// <summary>
 /// The toolbar's menu button: a tap opens the main page's drawer.
 /// </summary>
-public class MENUToolbarItem : ToolbarItem
+public class MenuToolbarItem : ToolbarItem
 {
-    public MENUToolbarItem(Page page)
+    public MenuToolbarItem(Page page)
     {
         object fontFamily = null;
         Application.Current?.Resources.TryGetValue("FontAwesomeSolid", out fontFamily);
