@@ -4,7 +4,6 @@ using FreshMvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CyriLio.Models;
-using PagesForms = Xamarin.Forms;
 
 namespace CyriLio.Pages
 {
@@ -17,29 +16,29 @@ namespace CyriLio.Pages
         private object LoadDataTemplate()
         {
             //Session Type Icon
-            var sessionTypeIcon = new PagesForms.Label
+            var sessionTypeIcon = new Label
             {
                 FontFamily = (string)GetStaticResource("FontAwesomeRegular"), FontSize = 25,HeightRequest = 35,HorizontalTextAlignment = TextAlignment.Center,
                 TextColor = (Color)GetStaticResource("CrDarkGray"), VerticalTextAlignment = TextAlignment.Center
             };
-            PagesForms.Grid.SetColumn(sessionTypeIcon, 0);
-            PagesForms.Grid.SetRow(sessionTypeIcon, 0);
+            Grid.SetColumn(sessionTypeIcon, 0);
+            Grid.SetRow(sessionTypeIcon, 0);
             // The icon is a font glyph, so the group's ImageSource is shown as label text, not
             // loaded as an image.
-            sessionTypeIcon.SetBinding(PagesForms.Label.TextProperty, nameof(SessionIndexTreeViewItemGroup.ImageSource));
+            sessionTypeIcon.SetBinding(Label.TextProperty, nameof(SessionIndexTreeViewItemGroup.ImageSource));
 
             //Title
-            var title = new PagesForms.Label
+            var title = new Label
             {
                 TextColor = (Color)GetStaticResource("CrDarkGray"), VerticalTextAlignment = TextAlignment.Center,
-                HorizontalOptions = PagesForms.LayoutOptions.FillAndExpand
+                HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            PagesForms.Grid.SetColumn(title, 1);
-            PagesForms.Grid.SetRow(title, 0);
-            title.SetBinding(PagesForms.Label.TextProperty, nameof(SessionIndexTreeViewItemGroup.Name));
+            Grid.SetColumn(title, 1);
+            Grid.SetRow(title, 0);
+            title.SetBinding(Label.TextProperty, nameof(SessionIndexTreeViewItemGroup.Name));
 
             //Expandable button (trigger changes the icon when expanded)
-            var expandButton = new PagesForms.Button
+            var expandButton = new Button
             {
                 HeightRequest = 40,
                 Margin = new Thickness(0,0,10,0), Padding = new Thickness(0),
@@ -62,41 +61,41 @@ namespace CyriLio.Pages
                     }
                 }
             };
-            PagesForms.Grid.SetColumn(expandButton, 2);
-            PagesForms.Grid.SetRow(expandButton, 0);
+            Grid.SetColumn(expandButton, 2);
+            Grid.SetRow(expandButton, 0);
             // Binds to the page's own BindingContext, not the row's, so the command comes from the
             // page model while the row's group goes in as the parameter.
-            expandButton.SetBinding(PagesForms.Button.CommandProperty, new Binding("BindingContext.ExpandCollapseGroupCommand", source: this));
+            expandButton.SetBinding(Button.CommandProperty, new Binding("BindingContext.ExpandCollapseGroupCommand", source: this));
             // Passes the whole group the row is bound to, so the command knows which group to
             // expand or collapse.
-            expandButton.SetBinding(PagesForms.Button.CommandParameterProperty, new Binding(".",mode: BindingMode.OneWay));
+            expandButton.SetBinding(Button.CommandParameterProperty, new Binding(".",mode: BindingMode.OneWay));
             expandButton.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(SessionIndexTreeViewItemGroup.ShowExpandableIcon),mode: BindingMode.OneWay));
 
             // Grid Border
-            var border = new PagesForms.BoxView
+            var border = new BoxView
             {
                 Margin = new Thickness(0,3,0,0),
                 Style = (Style)GetStaticResource("BoxViewBorderStyle"), 
             };
-            PagesForms.Grid.SetColumn(border, 0);
+            Grid.SetColumn(border, 0);
             // Spans all three columns so the border runs under the whole row.
-            PagesForms.Grid.SetColumnSpan(border, 3);
-            PagesForms.Grid.SetRow(border, 1);
+            Grid.SetColumnSpan(border, 3);
+            Grid.SetRow(border, 1);
 
-            var grid = new PagesForms.Grid
+            var grid = new Grid
             {
                 Style = (Style)GetStaticResource("SelectableViewStyle"),
                 RowDefinitions =
                 {
-                    new PagesForms.RowDefinition { Height = new PagesForms.GridLength(1,PagesForms.GridUnitType.Auto)},
-                    new PagesForms.RowDefinition { Height = new PagesForms.GridLength(4)}
+                    new RowDefinition { Height = new GridLength(1,GridUnitType.Auto)},
+                    new RowDefinition { Height = new GridLength(4)}
                 },
                 RowSpacing = 0,
                 ColumnDefinitions =
                 {
-                    new PagesForms.ColumnDefinition { Width = new GridLength(50)},
-                    new PagesForms.ColumnDefinition { Width = new GridLength(1,GridUnitType.Star)},
-                    new PagesForms.ColumnDefinition { Width = new GridLength(55)},
+                    new ColumnDefinition { Width = new GridLength(50)},
+                    new ColumnDefinition { Width = new GridLength(1,GridUnitType.Star)},
+                    new ColumnDefinition { Width = new GridLength(55)},
                 },
                 Children =
                 {
@@ -107,7 +106,7 @@ namespace CyriLio.Pages
                 }
             };
             // Padding comes from each group, so rows can differ in indent.
-            grid.SetBinding(PagesForms.Layout.PaddingProperty, nameof(SessionIndexTreeViewItemGroup.CellPadding));
+            grid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, nameof(SessionIndexTreeViewItemGroup.CellPadding));
             return grid;
         }
 
