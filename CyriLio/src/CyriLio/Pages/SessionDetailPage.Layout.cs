@@ -10,9 +10,8 @@ namespace CyriLio.Pages
 {
     public partial class SessionDetailPage : ContentPage
     {
-        private SessionDetailPage sessionDetailPage;
         private Grid TopControls;
-        private Button PausePlayImage;
+        private Button PausePlayButton;
         private Grid TabView;
         private Image TabletDrillDownImageView;
 
@@ -33,7 +32,6 @@ namespace CyriLio.Pages
         /// </summary>
         private void InitializeComponent()
         {
-            sessionDetailPage = this;
             TabletDrillDownImageView = new Image();
 
             // Page resources
@@ -206,20 +204,20 @@ namespace CyriLio.Pages
                 Constraint.RelativeToParent(parent => parent.Width));
 
             // Pause / play button
-            PausePlayImage = new Button();
-            PausePlayImage.BackgroundColor = (Color)FindResource("CrDarkGray");
-            PausePlayImage.SetBinding(Button.CommandProperty, "SessionPlayButtonCommand");
-            PausePlayImage.CornerRadius = 30;
-            PausePlayImage.FontSize = 30;
-            PausePlayImage.HeightRequest = 60;
-            PausePlayImage.HorizontalOptions = LayoutOptions.Center;
-            PausePlayImage.SetBinding(Button.PaddingProperty, "PausePlayImagePadding");
-            PausePlayImage.Style = (Style)FindResource("FontAwesomeSolidButton");
-            PausePlayImage.SetBinding(Button.TextProperty, "PausePlayImage");
-            PausePlayImage.TextColor = Color.White;
-            PausePlayImage.WidthRequest = 60;
+            PausePlayButton = new Button();
+            PausePlayButton.BackgroundColor = (Color)FindResource("CrDarkGray");
+            PausePlayButton.SetBinding(Button.CommandProperty, "SessionPlayButtonCommand");
+            PausePlayButton.CornerRadius = 30;
+            PausePlayButton.FontSize = 30;
+            PausePlayButton.HeightRequest = 60;
+            PausePlayButton.HorizontalOptions = LayoutOptions.Center;
+            PausePlayButton.SetBinding(Button.PaddingProperty, "PausePlayImagePadding");
+            PausePlayButton.Style = (Style)FindResource("FontAwesomeSolidButton");
+            PausePlayButton.SetBinding(Button.TextProperty, "PausePlayImage");
+            PausePlayButton.TextColor = Color.White;
+            PausePlayButton.WidthRequest = 60;
 
-            layout.Children.Add(PausePlayImage,
+            layout.Children.Add(PausePlayButton,
                 null,
                 Constraint.RelativeToView(TopControls, (parent, view) => view.Height - 38),
                 Constraint.RelativeToParent(parent => parent.Width));
