@@ -6,8 +6,8 @@ using Xamarin.Forms.Xaml;
 namespace CyriLio.Pages {
     
     
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class GraphAllPage : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GraphAllPage : ContentPage {
         
         public GraphAllPage() {
             // Builds the three target lists and chart button declared in XAML; without it the page

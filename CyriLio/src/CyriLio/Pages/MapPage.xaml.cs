@@ -9,7 +9,7 @@ namespace CyriLio.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapPage
     {
-        private bool _DrawerIsOpen;
+        private bool _drawerIsOpen;
 
         private double? drawerHeight;
 
@@ -34,7 +34,7 @@ namespace CyriLio.Pages
             {
                 // When a different pin is tapped while the drawer is open, it slides down before
                 // rising again. Tapping the same pin leaves it in place.
-                if (_DrawerIsOpen)
+                if (_drawerIsOpen)
                 {
 
                     var vm = BindingContext as MapViewModel;
@@ -44,13 +44,13 @@ namespace CyriLio.Pages
                     }
                 }
 
-                _DrawerIsOpen = true;
+                _drawerIsOpen = true;
 
                 // The open offset is measured once, on the first tap, and reused after that; later
                 // size changes to the drawer do not move its open position.
                 if (drawerHeight == null)
                 {
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                         drawerHeight = -AppointmentDrawer.Height;
                     else
                         drawerHeight = -(AppointmentDrawer.Height + 40);
@@ -66,11 +66,11 @@ namespace CyriLio.Pages
             // drawer.
             MessagingCenter.Instance.Subscribe<Xamarin.Forms.Maps.Map>(this, "MAP_PAGE_MARKER_TAPPED", map  =>
             {
-                _DrawerIsOpen = false;
+                _drawerIsOpen = false;
                 AppointmentDrawer.TranslateTo(AppointmentDrawer.X, Height, 250, null);
             });
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 this.SetGestureEnabled(false);
             }
@@ -87,7 +87,7 @@ namespace CyriLio.Pages
             MessagingCenter.Instance.Unsubscribe<Xamarin.Forms.Maps.Map, CyriLio.Models.Map.CrPin>(this, "MAP_PAGE_MARKER_TAPPED");
             MessagingCenter.Instance.Unsubscribe<Xamarin.Forms.Maps.Map>(this, "MAP_PAGE_MARKER_TAPPED");
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 this.SetGestureEnabled(true);
             }
