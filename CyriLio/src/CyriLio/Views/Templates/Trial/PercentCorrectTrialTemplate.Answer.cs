@@ -5,9 +5,9 @@ namespace CyriLio.Views.Templates.Trial
 {
 	public partial class PercentCorrectTrialTemplate : DataTemplate
 	{
-		private sealed partial class adt
+		private sealed partial class CardLoader
 		{
-			internal sealed partial class adu
+			internal sealed partial class AnswerLoader
 			{
 				internal object[] parentValues;
 				internal PercentCorrectTrialTemplate root;
@@ -93,7 +93,7 @@ namespace CyriLio.Views.Templates.Trial
 					promptStack.SetBinding(BindableLayout.ItemsSourceProperty, "PromptChoices");
 					promptStack.HorizontalOptions = LayoutOptions.Center;
 					promptStack.Orientation = StackOrientation.Horizontal;
-					var promptLoader = new adv();
+					var promptLoader = new AnswerPromptLoader();
 					var promptTemplate = new DataTemplate(promptLoader.LoadDataTemplate);
 					// The child loader receives its own template and enclosing views ahead of this
 					// loader's parentValues, which keeps the chain ordered from nearest to

@@ -6,7 +6,7 @@ using CyriLio.Models.Trials;
 
 namespace CyriLio.Views.Templates.Trial {
 	public partial class PercentCorrectTrialTemplate : DataTemplate {
-		private sealed partial class adt { internal sealed partial class adu { internal sealed partial class adv {
+		private sealed partial class CardLoader { internal sealed partial class AnswerLoader { internal sealed partial class AnswerPromptLoader {
 			internal object[] parentValues;
 			internal PercentCorrectTrialTemplate root;
 

@@ -7,9 +7,9 @@ namespace CyriLio.Views.Templates.Trial {
     
     public partial class PercentCorrectTrialTemplate : Xamarin.Forms.DataTemplate {
         
-        private sealed partial class adt {
+        private sealed partial class CardLoader {
             
-            internal sealed partial class adw {
+            internal sealed partial class PromptLoader {
                 internal object[] parentValues;
                 internal PercentCorrectTrialTemplate root;
 

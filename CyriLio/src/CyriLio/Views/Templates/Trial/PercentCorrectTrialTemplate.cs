@@ -11,11 +11,11 @@ namespace CyriLio.Views.Templates.Trial {
         }
 
         private void InitializeComponent() {
-            adt loader = new adt { parentValues = new object[] { this }, root = this };
+            CardLoader loader = new CardLoader { parentValues = new object[] { this }, root = this };
             ((IDataTemplate)this).LoadTemplate = loader.LoadDataTemplate;
         }
 
-        private sealed partial class adt {
+        private sealed partial class CardLoader {
             internal object[] parentValues;
             internal PercentCorrectTrialTemplate root;
 
@@ -184,7 +184,7 @@ namespace CyriLio.Views.Templates.Trial {
                 StackLayout answersStack = new StackLayout();
                 answersStack.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("PercentCompleteAnswers"));
                 DataTemplate answerTemplate = new DataTemplate();
-                adu answerLoader = new adu();
+                AnswerLoader answerLoader = new AnswerLoader();
                 // Nested templates get this level's elements first, then the inherited parents, so
                 // a resource lookup from an answer item checks the nearest container first and the
                 // outer views after it.
@@ -211,7 +211,7 @@ namespace CyriLio.Views.Templates.Trial {
                 // while the list is hidden.
                 promptsStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("PromptsAreVisible"));
                 DataTemplate promptTemplate = new DataTemplate();
-                adw promptLoader = new adw();
+                PromptLoader promptLoader = new PromptLoader();
                 promptLoader.parentValues = WithParents(promptTemplate, promptsStack, promptsContainer, mainGrid, parentView);
                 promptLoader.root = root;
                 ((IDataTemplate)promptTemplate).LoadTemplate = promptLoader.LoadDataTemplate;
