@@ -70,15 +70,15 @@ namespace CyriLio.Views
             Device.InvokeOnMainThreadAsync(() =>
             {
                 // 0 degrees when open, 180 when folded.
-                var value = control.ShowChildren ? 0 : 180;
-                control.ChevronButton.RotateTo(value);
-                foreach (var x in control.Children)
+                var rotation = control.ShowChildren ? 0 : 180;
+                control.ChevronButton.RotateTo(rotation);
+                foreach (var child in control.Children)
                 {
                     // The title row always stays visible. Every other child, including content
                     // added later, follows ShowChildren.
-                    if (x == control.TitleGrid)
+                    if (child == control.TitleGrid)
                         continue;
-                    x.IsVisible = control.ShowChildren;
+                    child.IsVisible = control.ShowChildren;
                 }
             });
         }
@@ -88,13 +88,13 @@ namespace CyriLio.Views
             // Setting this also triggers ShowChildrenPropertyChanged. The lines below apply the
             // same state directly.
             this.ShowChildren = !this.ShowChildren;
-            var value = this.ShowChildren ? 0 : 180;
-            ((Button)sender).RotateTo(value);
-            foreach (var x in this.Children)
+            var rotation = this.ShowChildren ? 0 : 180;
+            ((Button)sender).RotateTo(rotation);
+            foreach (var child in this.Children)
             {
-                if (x == TitleGrid)
+                if (child == TitleGrid)
                     continue;
-                x.IsVisible = this.ShowChildren;
+                child.IsVisible = this.ShowChildren;
             }
         }
     }

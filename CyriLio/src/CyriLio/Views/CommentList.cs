@@ -43,14 +43,14 @@ namespace CyriLio.Views
                     var commentBindableStackLayout = ((CommentList)bindable).commentBindableStackLayout;
                     // The list may have no rendered children yet, and indexing the last child
                     // would fail, so the scroll is skipped.
-                    if (!((Layout<View>)commentBindableStackLayout).Children.Any())
+                    if (!commentBindableStackLayout.Children.Any())
                     {
                         return;
                     }
 
                     if (newValue != null && ((IEnumerable<IComment>)newValue).Any())
                     {
-                        var lastComment = ((Layout<View>)commentBindableStackLayout).Children[((Layout<View>)commentBindableStackLayout).Children.Count - 1];
+                        var lastComment = commentBindableStackLayout.Children[commentBindableStackLayout.Children.Count - 1];
                         // Queued on the main thread so the scroll runs after the current property
                         // change has finished.
                         Device.BeginInvokeOnMainThread(async () =>
@@ -215,7 +215,7 @@ namespace CyriLio.Views
                     {
                         try
                         {
-                            var lastComment = ((Layout<View>)commentBindableStackLayout).Children[((Layout<View>)commentBindableStackLayout).Children.Count - 1];
+                            var lastComment = commentBindableStackLayout.Children[commentBindableStackLayout.Children.Count - 1];
                             await commentScrollView.ScrollToAsync(lastComment, ScrollToPosition.End, shouldAnimate);
                         }
                         catch (ArgumentException)

@@ -3,8 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace CyriLio.Views.Templates.Trial
 {
-    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class FrequencyTrialTemplate : Xamarin.Forms.DataTemplate
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FrequencyTrialTemplate : DataTemplate
     {
         public FrequencyTrialTemplate()
         {
