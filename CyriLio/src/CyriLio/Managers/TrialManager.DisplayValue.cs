@@ -101,7 +101,7 @@ namespace CyriLio.Managers
 
                         // This is a deferred query. Each Count or FirstOrDefault below enumerates
                         // the trials again.
-                        var selectedTrials = trials.Select(v => new n<int, int>
+                        var selectedTrials = trials.Select(v => new DataPoint<int, int>
                         {
                             KeyCount = v.KeyCount,
                             Value = v.Score
