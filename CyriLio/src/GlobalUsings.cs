@@ -7,7 +7,4 @@ global using Xamarin.Forms;
 global using CyriLio.Models.Trials;
 global using CyriLio.Helpers;
 global using CyriLio.Resources;
-global using Api = Bramenex.Api;
-global using Core = ElteFen.Core;
-global using Clinical = CyriLio;
 global using ElteFen.Core.Models.SessionDataSet;

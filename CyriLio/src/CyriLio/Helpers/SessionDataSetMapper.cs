@@ -1,3 +1,5 @@
+using Bramenex.Api.Client.Enums;
+using Bramenex.Api.Client.Models;
 using Bramenex.Api.Client.Models.Abc;
 using Bramenex.Api.Client.Proxies;
 using Bramenex.Api.Client.Responses;
@@ -32,14 +34,14 @@ public class SessionDataSetMapper
         // session info before any mapping starts.
         dataSet.SessionId = dataSet.Info.Session.Id;
 
-        foreach (var item in dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>())
+        foreach (var item in dataSet.Info.BundleItems ?? Enumerable.Empty<BundleItem>())
         {
             BundleItemModel dbEntry = new BundleItemModel { SessionId = dataSet.SessionId };
             Map(item, dbEntry);
             AddForReplace(dbEntry);
         }
 
-        foreach (var item in dataSet.Info.Hierarchies ?? Enumerable.Empty<Api.Client.Models.SessionHierarchy>())
+        foreach (var item in dataSet.Info.Hierarchies ?? Enumerable.Empty<SessionHierarchy>())
         {
             SessionHierarchyModel dbEntry = new SessionHierarchyModel { SessionId = dataSet.SessionId };
             Map(item, dbEntry);
@@ -165,7 +167,7 @@ public class SessionDataSetMapper
 
     private async Task DownloadFiles(SessionDataset dataSet, SessionProxy sessionProxy)
     {
-        var items = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(b => b.Type == Api.Client.Enums.LearnItemType.LearningVideo || b.Type == Api.Client.Enums.LearnItemType.EvzvBehaviorVideo);
+        var items = (dataSet.Info.BundleItems ?? Enumerable.Empty<BundleItem>()).Where(b => b.Type == LearnItemType.LearningVideo || b.Type == LearnItemType.EvzvBehaviorVideo);
         foreach (var item in items)
         {
             var media = await sessionProxy.GetSessionItemFileAsync(dataSet.SessionId, item.Id);
@@ -185,7 +187,7 @@ public class SessionDataSetMapper
 
     private async Task DownloadDataCombined(SessionDataset dataSet, SessionProxy sessionProxy)
     {
-        var combinedGraphBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(b => b.Type == Api.Client.Enums.LearnItemType.GraphCombined);
+        var combinedGraphBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<BundleItem>()).Where(b => b.Type == LearnItemType.GraphCombined);
         // With no combined graph items, no request is sent.
         if (combinedGraphBundleItems.Any())
         {
@@ -196,7 +198,7 @@ public class SessionDataSetMapper
             {
                 var combinedGraphResponse = await sessionProxy.GetSessionCombinedGraphsAsync(dataSet.SessionId, combinedGraphBundleItemsChunk);
                 var graphItems = combinedGraphResponse?.Results;
-                foreach (var item in graphItems ?? Enumerable.Empty<Api.Client.Responses.SessionDataCombinedDataSet>())
+                foreach (var item in graphItems ?? Enumerable.Empty<SessionDataCombinedDataSet>())
                 {
                     // Every item inside a combined graph becomes its own mapping row, tagged with
                     // that graph's CombinedItemId.
@@ -218,7 +220,7 @@ public class SessionDataSetMapper
     private async Task<List<int>> DownloadAbcTemplates(SessionDataset dataSet, SessionProxy sessionProxy)
     {
         var abcTemplateIds = new List<int>();
-        var abcBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<Api.Client.Models.BundleItem>()).Where(i => i.IsBehavior);
+        var abcBundleItems = (dataSet.Info.BundleItems ?? Enumerable.Empty<BundleItem>()).Where(i => i.IsBehavior);
         if (abcBundleItems.Any())
         {
             var itemIds = abcBundleItems.Select(a => a.Id).ToList();
@@ -247,7 +249,7 @@ public class SessionDataSetMapper
         return abcTemplateIds;
     }
 
-    private void Map(Api.Client.Models.BundleItem source, BundleItemModel target)
+    private void Map(BundleItem source, BundleItemModel target)
     {
         target.AllowComments = source.AllowComments;
         target.AuthorId = source.AuthorId;
@@ -288,7 +290,7 @@ public class SessionDataSetMapper
         target.Type = source.Type;
     }
 
-    private void Map(Api.Client.Responses.SessionLoadItemFileResponse_Version source, SessionItemFileInfoModel target)
+    private void Map(SessionLoadItemFileResponse_Version source, SessionItemFileInfoModel target)
     {
         target.EncodingFormats = source.EncodingFormats;
         target.Error = source.Error;
@@ -306,13 +308,13 @@ public class SessionDataSetMapper
         target.UrlLatestTimeViewed = source.UrlLatestTimeViewed;
     }
 
-    private void Map(Api.Client.Responses.CombinedItem source, CombinedGraphMappingModel target)
+    private void Map(CombinedItem source, CombinedGraphMappingModel target)
     {
         target.ItemId = source.ItemId;
         target.Name = source.Name;
     }
 
-    private void Map(Api.Client.Models.SessionHierarchy source, SessionHierarchyModel target)
+    private void Map(SessionHierarchy source, SessionHierarchyModel target)
     {
         target.Ancestor = source.Ancestor;
         target.GoalLevel = source.GoalLevel;

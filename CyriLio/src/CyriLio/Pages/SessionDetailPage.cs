@@ -29,9 +29,9 @@ namespace CyriLio.Pages
         }
 
         /// <summary>The drawer is the main page's menu.</summary>
-        private bool IsDrawerOpen => Clinical.MainPage.Instance.IsPresented;
+        private bool IsDrawerOpen => MainPage.Instance.IsPresented;
 
-        private void CloseDrawer() => Clinical.MainPage.Instance.IsPresented = false;
+        private void CloseDrawer() => MainPage.Instance.IsPresented = false;
 
         private void OnEditEpaPlanViewEpaDetailTapped() => CloseDrawer();
 
@@ -42,7 +42,7 @@ namespace CyriLio.Pages
 
         protected override void OnAppearing()
         {
-            Clinical.MainPage.Instance.InvalidateDrawer();
+            MainPage.Instance.InvalidateDrawer();
 
             base.OnAppearing();
         }
@@ -115,7 +115,7 @@ namespace CyriLio.Pages
         /// </summary>
         private void OnBackButtonTapped(object sender, EventArgs e)
         {
-            Clinical.MainPage.Instance.SelectMenuItem(MenuItem.Epas);
+            MainPage.Instance.SelectMenuItem(MenuItem.Epas);
         }
     }
 }
