@@ -9,7 +9,7 @@ namespace CyriLio.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapPage
     {
-        private bool _drawerIsOpen;
+        private bool _DrawerIsOpen;
 
         private double? drawerHeight;
 
@@ -34,7 +34,7 @@ namespace CyriLio.Pages
             {
                 // When a different pin is tapped while the drawer is open, it slides down before
                 // rising again. Tapping the same pin leaves it in place.
-                if (_drawerIsOpen)
+                if (_DrawerIsOpen)
                 {
 
                     var vm = BindingContext as MapViewModel;
@@ -44,7 +44,7 @@ namespace CyriLio.Pages
                     }
                 }
 
-                _drawerIsOpen = true;
+                _DrawerIsOpen = true;
 
                 // The open offset is measured once, on the first tap, and reused after that; later
                 // size changes to the drawer do not move its open position.
@@ -66,7 +66,7 @@ namespace CyriLio.Pages
             // drawer.
             MessagingCenter.Instance.Subscribe<Xamarin.Forms.Maps.Map>(this, "MAP_PAGE_MARKER_TAPPED", map  =>
             {
-                _drawerIsOpen = false;
+                _DrawerIsOpen = false;
                 AppointmentDrawer.TranslateTo(AppointmentDrawer.X, Height, 250, null);
             });
 

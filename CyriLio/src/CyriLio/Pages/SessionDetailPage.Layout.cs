@@ -11,7 +11,7 @@ namespace CyriLio.Pages
     public partial class SessionDetailPage : ContentPage
     {
         private Grid TopControls;
-        private Button PausePlayButton;
+        private Button PausePlayImage;
         private Grid TabView;
         private Image TabletDrillDownImageView;
 
@@ -204,20 +204,20 @@ namespace CyriLio.Pages
                 Constraint.RelativeToParent(parent => parent.Width));
 
             // Pause / play button
-            PausePlayButton = new Button();
-            PausePlayButton.BackgroundColor = (Color)FindResource("CrDarkGray");
-            PausePlayButton.SetBinding(Button.CommandProperty, "SessionPlayButtonCommand");
-            PausePlayButton.CornerRadius = 30;
-            PausePlayButton.FontSize = 30;
-            PausePlayButton.HeightRequest = 60;
-            PausePlayButton.HorizontalOptions = LayoutOptions.Center;
-            PausePlayButton.SetBinding(Button.PaddingProperty, "PausePlayImagePadding");
-            PausePlayButton.Style = (Style)FindResource("FontAwesomeSolidButton");
-            PausePlayButton.SetBinding(Button.TextProperty, "PausePlayImage");
-            PausePlayButton.TextColor = Color.White;
-            PausePlayButton.WidthRequest = 60;
+            PausePlayImage = new Button();
+            PausePlayImage.BackgroundColor = (Color)FindResource("CrDarkGray");
+            PausePlayImage.SetBinding(Button.CommandProperty, "SessionPlayButtonCommand");
+            PausePlayImage.CornerRadius = 30;
+            PausePlayImage.FontSize = 30;
+            PausePlayImage.HeightRequest = 60;
+            PausePlayImage.HorizontalOptions = LayoutOptions.Center;
+            PausePlayImage.SetBinding(Button.PaddingProperty, "PausePlayImagePadding");
+            PausePlayImage.Style = (Style)FindResource("FontAwesomeSolidButton");
+            PausePlayImage.SetBinding(Button.TextProperty, "PausePlayImage");
+            PausePlayImage.TextColor = Color.White;
+            PausePlayImage.WidthRequest = 60;
 
-            layout.Children.Add(PausePlayButton,
+            layout.Children.Add(PausePlayImage,
                 null,
                 Constraint.RelativeToView(TopControls, (parent, view) => view.Height - 38),
                 Constraint.RelativeToParent(parent => parent.Width));

@@ -282,8 +282,8 @@ namespace CyriLio.ViewModels.Items.Trials
             IsBehavior = bundleItem.IsBehavior;
         }
         
-        private ICommand _openTrialDetailsMenuCommand;
-        public ICommand OpenTrialDetailsMenuCommand => _openTrialDetailsMenuCommand ??= new CanExecuteCommand(() =>
+        private ICommand openTrialDetailsMenuCommand;
+        public ICommand OpenTrialDetailsMenuCommand => openTrialDetailsMenuCommand ??= new CanExecuteCommand(() =>
         {
             // Pass this object to the parent to pass to the details view
             if (_parentViewModel is SessionTrialListViewModelBase sessionTrialListViewModel)

@@ -29,8 +29,8 @@ namespace CyriLio.ViewModels.Items.Trials
         {
         }
 
-        private ICommand _increaseFrequencyValueCommand;
-        public ICommand IncreaseFrequencyValueCommand => _increaseFrequencyValueCommand ??= new CanExecuteCommand(async () =>
+        private ICommand increaseFrequencyValueCommand;
+        public ICommand IncreaseFrequencyValueCommand => increaseFrequencyValueCommand ??= new CanExecuteCommand(async () =>
         {
             // A declined prompt leaves the score unchanged. There is no upper bound.
             if (await UserDeclinedPromptForActiveTimer())
@@ -45,8 +45,8 @@ namespace CyriLio.ViewModels.Items.Trials
             await _trialManager.SaveTrialResponse(this);
         });
 
-        private ICommand _decreaseFrequencyValueCommand;
-        public ICommand DecreaseFrequencyValueCommand => _decreaseFrequencyValueCommand ??= new CanExecuteCommand(async () =>
+        private ICommand decreaseFrequencyValueCommand;
+        public ICommand DecreaseFrequencyValueCommand => decreaseFrequencyValueCommand ??= new CanExecuteCommand(async () =>
         {
             if (await UserDeclinedPromptForActiveTimer())
             {

@@ -181,15 +181,15 @@ namespace CyriLio.ViewModels.Items.Trials
             {
                 // Prompt choices are fetched once per view model and reused for every trial
                 // created later.
-                if (_answers == null)
-                    _answers = (await _trialManager.GetTrialPromptChoices(SessionId, BundleItemId, false)).ToList();
+                if (answers == null)
+                    answers = (await _trialManager.GetTrialPromptChoices(SessionId, BundleItemId, false)).ToList();
 
                 // A trial is created only the first time its number is visited, so revisiting
                 // keeps earlier responses.
                 var newAnswer = new PercentCorrectTrialAnswer
                 {
                     CanBeModified = SessionTimerExists && SessionTimerIsActive,
-                    PromptChoices = GetNewTrialAnswers(_answers),
+                    PromptChoices = GetNewTrialAnswers(answers),
                     TrialMax = MaxTrialCount is { } max && max > 0 ? max.ToString() : Resource.NoMax,
                     TrialNumber = CurrentTrial
                 };
@@ -223,13 +223,13 @@ namespace CyriLio.ViewModels.Items.Trials
 
         #region Commands
 
-        private List<TrialPrompt> _answers;
-        private ICommand _percentCorrectEyeTappedCommand;
-        private ICommand _previousTrialCommand;
-        private ICommand _nextTrialCommand;
-        private ICommand _positiveSelectedForPromptCommand;
-        private ICommand _negativeSelectedForPromptCommand;
-        private ICommand _responseSelectedCommand;
+        private List<TrialPrompt> answers;
+        private ICommand _PercentCorrectEyeTappedCommand;
+        private ICommand _PreviousTrialCommand;
+        private ICommand _NextTrialCommand;
+        private ICommand _PositiveSelectedForPromptCommand;
+        private ICommand _NegativeSelectedForPromptCommand;
+        private ICommand _ResponseSelectedCommand;
         private ICommand _toggleViewPromptsCommand;
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace CyriLio.ViewModels.Items.Trials
         }
 
         public ICommand PercentCorrectEyeTappedCommand =>
-            _percentCorrectEyeTappedCommand ?? (_percentCorrectEyeTappedCommand = new CanExecuteCommand<TrialPrompt>(itemBeingSelected =>
+            _PercentCorrectEyeTappedCommand ?? (_PercentCorrectEyeTappedCommand = new CanExecuteCommand<TrialPrompt>(itemBeingSelected =>
             {
                 // The command parameter is ignored; tracking records the new expanded state.
                 IsExpandedView = !IsExpandedView;
@@ -265,7 +265,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand PreviousTrialCommand =>
-            _previousTrialCommand ?? (_previousTrialCommand = new CanExecuteCommand(async () =>
+            _PreviousTrialCommand ?? (_PreviousTrialCommand = new CanExecuteCommand(async () =>
             {
                 // Each command checks the active-timer prompt first, so a decline leaves the state
                 // unchanged.
@@ -280,7 +280,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand NextTrialCommand =>
-            _nextTrialCommand ?? (_nextTrialCommand = new CanExecuteCommand(async () =>
+            _NextTrialCommand ?? (_NextTrialCommand = new CanExecuteCommand(async () =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
@@ -294,7 +294,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand PositiveSelectedForPromptCommand =>
-            _positiveSelectedForPromptCommand ?? (_positiveSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
+            _PositiveSelectedForPromptCommand ?? (_PositiveSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
@@ -310,7 +310,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand NegativeSelectedForPromptCommand =>
-            _negativeSelectedForPromptCommand ?? (_negativeSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
+            _NegativeSelectedForPromptCommand ?? (_NegativeSelectedForPromptCommand = new Command<PercentCorrectTrialPrompt>(async prompt =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
@@ -324,7 +324,7 @@ namespace CyriLio.ViewModels.Items.Trials
             }));
 
         public ICommand ResponseSelectedCommand =>
-            _responseSelectedCommand ?? (_responseSelectedCommand = new Command<PercentCorrectTrialAnswer>(async answer =>
+            _ResponseSelectedCommand ?? (_ResponseSelectedCommand = new Command<PercentCorrectTrialAnswer>(async answer =>
             {
                 if (await UserDeclinedPromptForActiveTimer())
                     return;
